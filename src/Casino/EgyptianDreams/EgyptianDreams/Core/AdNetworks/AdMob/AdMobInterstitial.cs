@@ -1,0 +1,54 @@
+using System;
+using Android.Content;
+using Android.Gms.Ads;
+using Android.Runtime;
+
+namespace RENNONEX.Core.AdNetworks.AdMob
+{
+    public class AdMobInterstitial
+    {
+        static InterstitialAd ad;
+        static adListener listener;
+        static bool active = false;
+        static int counter = 0;
+        public static void Initialize(Context c, string adId)
+        {
+            
+            ad = new InterstitialAd(c);
+            ad.AdUnitId = adId;
+            listener = new adListener();
+            listener.AdLoaded += Listener_AdLoaded;
+            listener.AdClosed += listener_AdClosed;
+            ad.AdListener = listener;
+        }
+
+        static void listener_AdClosed(object sender, EventArgs e)
+        {
+            active = false;
+        }
+
+        static void Listener_AdLoaded(object sender, EventArgs e)
+        {
+            if (ad.IsLoaded)
+            {
+                ad.Show();
+            }
+        }
+        public static void ShowAd()
+        {
+            if (active) return;
+            var builder = new AdRequest.Builder();
+            ad.LoadAd(builder.Build());
+            active = true;
+            counter++;
+        }
+
+        public static bool IsActive
+        {
+            get { 
+                var res=counter>0;
+                if (counter > 0) counter--;
+                return  res; }
+        }
+    }
+}

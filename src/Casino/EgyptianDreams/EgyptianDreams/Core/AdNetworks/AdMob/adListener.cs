@@ -1,0 +1,33 @@
+using Android.App;
+using Android.Content;
+using Android.Gms.Ads;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using System;
+
+namespace RENNONEX.Core.AdNetworks.AdMob
+{
+    class adListener: AdListener
+    {
+        public event EventHandler AdLoaded;
+        public event EventHandler AdClosed;
+        public event EventHandler AdOpend;
+        public override void OnAdLoaded()
+        {
+            if (AdLoaded != null)
+                AdLoaded(this, EventArgs.Empty);
+        }
+        public override void OnAdClosed()
+        {
+            if (AdClosed != null)
+                AdClosed(this, EventArgs.Empty);
+        }
+        public override void OnAdOpened()
+        {
+            if (AdOpend != null)
+                AdOpend(this, EventArgs.Empty);
+        }
+    }
+}

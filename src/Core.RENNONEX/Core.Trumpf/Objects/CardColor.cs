@@ -1,0 +1,8 @@
+namespace RENNONEX.Objects
+{
+    public enum CardColor
+    {
+        Rot,
+        Schwarz
+    }
+}

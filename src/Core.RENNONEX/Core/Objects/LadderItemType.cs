@@ -1,0 +1,8 @@
+namespace RENNONEX.Core.Objects
+{
+    enum LadderItemType
+    {
+        Number,
+        Playoff
+    }
+}

@@ -1,0 +1,12 @@
+namespace RENNONEX.Core.Objects
+{
+    enum LadderState
+    {
+        None,
+        Switch,
+        Playoff,
+        GameOver,
+        Collect,
+        TopWin
+    }
+}

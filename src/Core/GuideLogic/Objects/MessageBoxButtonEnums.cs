@@ -1,0 +1,10 @@
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public enum MessageBoxIcon
+    {
+        Alert,
+        Error,
+        None,
+        Warning
+    }
+}

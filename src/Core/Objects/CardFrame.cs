@@ -1,0 +1,12 @@
+namespace RENNONEX.Objects
+{
+    public enum CardFrame
+    {
+        DeckRot,
+        DeckBlau,
+        Kreuz,
+        Pick,
+        Herz,
+        Karo
+    }
+}

@@ -1,0 +1,9 @@
+namespace RENNONEX.Objects
+{
+    public enum CardGameState
+    {
+        Normal,
+        Won,
+        Lost
+    }
+}

@@ -1,0 +1,10 @@
+namespace RENNONEX.Objects
+{
+    public enum CardType
+    {
+        Kreuz=2,
+        Pick,
+        Herz,
+        Karo
+    }
+}

@@ -1,0 +1,8 @@
+namespace Aztec.Core.Objects
+{
+    enum LadderButtonType
+    {
+        Gamble,
+        Collect
+    }
+}

@@ -1,0 +1,8 @@
+namespace Aztec.Core.Objects
+{
+    enum LadderItemType
+    {
+        Number,
+        Playoff
+    }
+}

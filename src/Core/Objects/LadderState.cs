@@ -1,0 +1,12 @@
+namespace Aztec.Core.Objects
+{
+    enum LadderState
+    {
+        None,
+        Switch,
+        Playoff,
+        GameOver,
+        Collect,
+        TopWin
+    }
+}

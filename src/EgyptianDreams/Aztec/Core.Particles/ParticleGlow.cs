@@ -1,0 +1,166 @@
+using System;
+using Microsoft.Xna.Framework;
+using RENNONEX.Core.Animation;
+using Microsoft.Xna.Framework.Graphics;
+using Aztec.Objects;
+
+namespace Aztec.Core.Particles
+{
+    public class ParticleGlow
+    {
+        private Vector2 position = Vector2.Zero;
+        private Vector2 velocity = Vector2.Zero;
+
+        private int _state = -1;
+        private float scale = 1;
+        private TimeBasedAnimation ani_speed_y = new TimeBasedAnimation();
+        private TimeBasedAnimation ani_speed_x = new TimeBasedAnimation();
+
+        private bool enabled = false;
+        private float speed_x;
+        private float speed_y;
+        private int delay = 0;
+        public Texture2D Animation;
+
+        public int ParticleState
+        {
+            get
+            {
+                return _state;
+            }
+        }
+
+        public bool Enabled
+        {
+            get
+            {
+                return enabled;
+            }
+        }
+
+        public void Start()
+        {
+            scale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(10, 15);
+            position = new Vector2(580 + RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-20, 20), 980) + new Vector2(50, 0);
+            velocity.Y = -10f; 
+            speed_x = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-50, 50) / 10f;
+            speed_y = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(6000, 6800) / 10f;
+
+            _state = 0;
+            ani_speed_y.Start(TimeSpan.FromMilliseconds(1000), 1);
+
+            delay = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 30);
+
+            enabled = true;
+        }
+
+        public void Update(GameTime gameTime)
+        {
+            if (enabled)
+            {
+                if (delay > 0)
+                {
+                    delay--;
+                    return;
+                }
+                
+                velocity.X += speed_x;
+
+                if (_state == 1)
+                {
+                    if (speed_x < -1)
+                    {
+                        speed_x -= 0.03f;
+                    }
+                    else if (speed_x > 1)
+                    {
+                        speed_x += 0.03f;
+                    }
+                }
+
+                switch (_state)
+                {
+                    case 0:
+                        ani_speed_y.Update(gameTime);
+                        velocity.Y = (float)CubicEaseOut(0.5f * ani_speed_y.Position, -1, -speed_y, 0.6f);
+                        if (!ani_speed_y.Enabled)
+                        {
+                            _state = 1;
+                            ani_speed_y.Start(TimeSpan.FromMilliseconds(700), 1);
+                            break;
+                        }
+                        break;
+                    case 1:
+                        ani_speed_y.Update(gameTime);
+                        if (ani_speed_y.Enabled)
+                        {
+                            velocity.Y = (float)CubicEaseIn(0.7f * ani_speed_y.Position, -speed_y, speed_y, 0.7f);
+                        }
+                        if (!ani_speed_y.Enabled)
+                        {
+                            _state = 2;
+                            ani_speed_y.Start(TimeSpan.FromMilliseconds(500), 1);
+                            break;
+                        }
+                        break;
+                    case 2:
+                        ani_speed_y.Update(gameTime);
+                        velocity.Y += 60;
+                        if (!ani_speed_y.Enabled)
+                        {
+                            enabled = false;
+                            _state = -1;
+                            break;
+                        }
+                        break;
+                }
+            }
+        }
+
+        public void Draw(SpriteBatch batch)
+        {
+            if (enabled)
+            {
+                batch.Draw(
+                    Animation,
+                    position + velocity,
+                    null,
+                    Color.Yellow,
+                    0,
+                    Vector2.Zero,
+                    scale,
+                    SpriteEffects.None,
+                    0);
+            }
+        }
+
+        public void Release()
+        {
+            enabled = false;
+            Animation = null;
+        }
+
+        protected static double CubicEaseOut(double t, double b, double c, double d)
+        {
+            double a = c;
+            t = t / d - 1;
+            return a * (t * t * t + 1) + b;
+        }
+
+        protected static double CubicEaseIn(double t, double b, double c, double d)
+        {
+            double a = c;
+            t /= d;
+            return a * t * t * t + b;
+        }
+
+        protected static double CubicEaseOutIn(double t, double b, double c, double d)
+        {
+            if (t < d / 2)
+            {
+                return CubicEaseOut(t * 2, b, c / 2, d);
+            }
+            return CubicEaseIn(t * 2 - d, b + c / 2, c / 2, d);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RENNONEX.Objects
+{
+	public enum AnimationType
+	{
+		RunOnce,
+		Loop
+	}
+}
