@@ -1,0 +1,18 @@
+#!/bin/bash
+# Builds the game and runs its tests. Without DISPLAY it starts its own X server
+# (Xvfb 1920x1080, a free display) with openbox, which the fullscreen game needs.
+cd "$(dirname "$0")/.." || exit 1
+export ALSOFT_DRIVERS=null
+if [ -z "$DISPLAY" ]; then
+    exec xvfb-run -a -s '-screen 0 1920x1080x24' env WITH_WM=1 bash "$0" "$@"
+fi
+if [ -n "$WITH_WM" ]; then openbox & wm=$!; sleep 1; fi
+log=$(mktemp)
+dotnet test tests/EgyptianDreams.Tests "$@" 2>&1 | tee "$log"
+rc=${PIPESTATUS[0]}
+[ -n "$wm" ] && kill $wm
+# One closing line for all test assemblies: "tests: N passed, N failed, N skipped".
+awk -F'[:,]' '/(Passed|Failed)! +- Failed:/ { f += $2; p += $4; s += $6 }
+    END { print "tests: " p+0 " passed, " f+0 " failed, " s+0 " skipped" }' "$log"
+rm -f "$log"
+exit $rc
