@@ -36,7 +36,7 @@ namespace Stubs
                 .Invoke(null, new object[] { id, state, position, false });
         }
 
-        // Holds (true) or releases (false) the back key; works without a running event loop too (RunOneFrame).
+        // Holds (true) or releases (false) the back key (after Install); works without a running event loop too (RunOneFrame).
         public static void Back(bool pressed)
         {
             SetBack(pressed);
