@@ -1,0 +1,26 @@
+using System;
+
+namespace RENNONEX.Core.RNG
+{
+    /// <summary>
+    /// Random numbers for the game (thread-safe).
+    /// GetNumber: min inclusive, max exclusive (indices, enum values); GetNumberRange/GetNumberRangeF: both bounds inclusive.
+    /// </summary>
+    public static class CasinoRNG
+    {
+        public static int GetNumber(int min, int max)
+        {
+            return Random.Shared.Next(min, max);
+        }
+
+        public static int GetNumberRange(int min, int max)
+        {
+            return Random.Shared.Next(min, max + 1);
+        }
+
+        public static double GetNumberRangeF(int min, int max)
+        {
+            return min + Random.Shared.NextDouble() * (max - min);
+        }
+    }
+}
