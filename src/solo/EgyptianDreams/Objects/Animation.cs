@@ -76,7 +76,7 @@ namespace RENNONEX.Objects
                 animationIndex = (int)(time * animationFramesPerSecond) % animationFrameCount;
                 totalAnimationFrames += (int)((time * animationFramesPerSecond) / AnimationFrameCount);
 
-                if (animationType == AnimationType.Once)
+                if (animationType == AnimationType.RunOnce)
                 {
                     Enabled = (prevFrame <= animationIndex);
                     

@@ -66,7 +66,7 @@ namespace Aztec.Objects
 				animationIndex = ((int)(time * animationFramesPerSecond)) % animationFrameCount;
 				totalAnimationFrames += (int)(time * animationFramesPerSecond / AnimationFrameCount);
 				
-				if (animationType == AnimationType.Once) {
+				if (animationType == AnimationType.RunOnce) {
 					Enabled = oldIndex <= animationIndex;
 					if (!Enabled) {
 						// force redraw by sending out index out of range once
