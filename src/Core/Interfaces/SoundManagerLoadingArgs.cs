@@ -3,7 +3,7 @@ using System;
 namespace RENNONEX.Core.Interfaces
 {
     /// <summary>
-    /// Args of ISoundManager.OnLoading: LoadDirect is true for loading outside the loading thread.
+    /// Args of ISoundManager.OnLoading, raised by the widget manager's loading thread (the game loads its sounds when LoadDirect is false).
     /// </summary>
     public class SoundManagerLoadingArgs : EventArgs
     {

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Globalization;
 
 namespace RENNONEX.Core.Localization
@@ -11,7 +11,7 @@ namespace RENNONEX.Core.Localization
     {
         public const string DefaultLanguage = "en";
 
-        private static readonly Dictionary<string, Dictionary<string, string>> strings = new Dictionary<string, Dictionary<string, string>>();
+        private static readonly ConcurrentDictionary<string, ConcurrentDictionary<string, string>> strings = new ConcurrentDictionary<string, ConcurrentDictionary<string, string>>();
         private static string language = DefaultLanguage;
 
         /// <summary>
@@ -25,21 +25,17 @@ namespace RENNONEX.Core.Localization
 
         public static void Initialize()
         {
-            strings.Clear();
             language = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
         }
 
         public static void AddLocalizedString(string language, string key, string value)
         {
-            Dictionary<string, string> table;
-            if (!strings.TryGetValue(language, out table))
-                strings[language] = table = new Dictionary<string, string>();
-            table[key] = value;
+            strings.GetOrAdd(language, l => new ConcurrentDictionary<string, string>())[key] = value;
         }
 
         public static string GetLocalizedString(this string key)
         {
-            Dictionary<string, string> table;
+            ConcurrentDictionary<string, string> table;
             string value;
             if (strings.TryGetValue(CurrentLanguage, out table) && table.TryGetValue(key, out value))
                 return value;

@@ -77,7 +77,7 @@ namespace RENNONEX.Core.SpriteBatchExt
 
         public static Vector2 Transform(this Vector2 screenPosition)
         {
-            return Enabled ? screenPosition / Scale : screenPosition;
+            return screenPosition / Scale;
         }
     }
 }
