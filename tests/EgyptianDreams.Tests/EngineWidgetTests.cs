@@ -90,8 +90,10 @@ namespace EgyptianDreams.Tests
             w.FadeInTransition(TimeSpan.Zero);
             Assert.Equal((true, false, Color.White), (w.Visible, w.InTransition, w.Color));
             w.FadeOutTransition(TimeSpan.Zero);
+            w.FadeOutTransition(TimeSpan.Zero); // already hidden: no second AfterOutTransition
+            Assert.Equal((false, 2), (w.Visible, events));
             w.Visible = true;
-            Assert.Equal((2, Color.White), (events, w.Color));
+            Assert.Equal(Color.White, w.Color);
         }
 
         [Fact]

@@ -90,7 +90,7 @@ namespace EgyptianDreams.Tests
         {
             string root = Path.Combine(Path.GetTempPath(), "wmtest" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
-            WriteTexture(Path.Combine(root, "btn.xnb"), 40, 20);
+            WriteTexture(Path.Combine(root, "btn.xnb"), 40, 40);
             var game = (TestGame)null;
             try
             {
@@ -117,7 +117,7 @@ namespace EgyptianDreams.Tests
                     GameThread.Frame(game);
                     Assert.Equal((false, 1, draws), (game.Loading.Visible, afterOut, game.Loading.Draws));
 
-                    // a tap at the focused screen's button (panel 100,100 + 50,50; 40x20) clicks it, not the other screen's
+                    // a tap at the focused screen's button (panel 100,100 + 50,50; one 40x20 frame of two) clicks it, not the other screen's
                     int clicks = 0, hidden = 0;
                     game.Target.OnClick += (s, e) => clicks++;
                     game.Hidden.OnClick += (s, e) => hidden++;

@@ -11,7 +11,8 @@ using RENNONEX.Core.Widgets;
 namespace RENNONEX.Core.UI2
 {
     /// <summary>
-    /// Image button: a tap inside it raises OnClick; with allowDown each click toggles Down (drawn darker).
+    /// Image button; its texture holds the normal frame over the pressed one. A tap inside it raises
+    /// OnClick; with allowDown each click toggles Down (shown pressed).
     /// </summary>
     public class Button : Widget2
     {
@@ -20,6 +21,7 @@ namespace RENNONEX.Core.UI2
         private readonly string textureName;
         private readonly bool allowDown;
         private Texture2D texture;
+        private bool isPressed;
 
         public Button(IWidgetManager manager, IWidget parent, string textureName, bool allowDown)
             : base(manager, parent)
@@ -34,7 +36,7 @@ namespace RENNONEX.Core.UI2
         {
             texture = content.Load<Texture2D>(textureName);
             Width = texture.Width;
-            Height = texture.Height;
+            Height = texture.Height / 2;
         }
 
         public override void UnLoadContent()
@@ -46,6 +48,8 @@ namespace RENNONEX.Core.UI2
         protected override void DoHandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
             Rectangle bounds = new Rectangle((int)Position.X, (int)Position.Y, (int)(Width * Scale), (int)(Height * Scale));
+            foreach (TouchLocation touch in touchState)
+                isPressed = touch.State != TouchLocationState.Released && bounds.Contains(touch.Position.Transform());
             foreach (GestureSample gesture in gestures)
             {
                 if (gesture.GestureType != GestureType.Tap || !bounds.Contains(gesture.Position.Transform()))
@@ -64,7 +68,8 @@ namespace RENNONEX.Core.UI2
             SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                spriteBatch.Draw(texture, Position, null, Down ? color * 0.7f : color, 0f, Vector2.Zero, Scale, SpriteEffects.None, 0f);
+                Rectangle frame = new Rectangle(0, isPressed || Down ? Height : 0, Width, Height);
+                spriteBatch.Draw(texture, Position, frame, color, 0f, Vector2.Zero, Scale, SpriteEffects.None, 0f);
             }
             finally
             {

@@ -174,10 +174,14 @@ namespace RENNONEX.Core.Widgets
 
         /// <summary>
         /// Fades to 0; then Visible is false, DoAfterOutTransition and AfterOutTransition run.
+        /// A hidden widget stays as it is (an exiting one ends at once).
         /// </summary>
         public virtual void FadeOutTransition(TimeSpan time)
         {
-            StartFade(WidgetState.TransitionOff, -1, time);
+            if (visible || Fading)
+                StartFade(WidgetState.TransitionOff, -1, time);
+            else if (ExitFlag)
+                FinishOut();
         }
 
         /// <summary>
