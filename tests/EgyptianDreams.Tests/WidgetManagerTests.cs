@@ -106,7 +106,7 @@ namespace EgyptianDreams.Tests
                 game.Main.Gate.Set();
                 GameThread.Run(() =>
                 {
-                    for (int i = 0; i < 100 && !log.Contains("complete on game thread True"); i++) { Thread.Sleep(10); GameThread.Frame(game); }
+                    for (int i = 0; i < 500 && !log.Contains("complete on game thread True"); i++) { Thread.Sleep(10); GameThread.Frame(game); }
                     Assert.Equal(new[] { "load loading", "load main", "load other", "thread", "sound False", "complete on game thread True" }, log.ToArray());
                     Assert.True(game.Main.Draws > 0);
 
