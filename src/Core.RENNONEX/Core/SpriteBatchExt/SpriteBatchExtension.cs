@@ -33,7 +33,7 @@ namespace RENNONEX.Core.SpriteBatchExt
             }
         }
 
-        private static Matrix Matrix
+        private static Matrix Transformation
         {
             get
             {
@@ -52,27 +52,27 @@ namespace RENNONEX.Core.SpriteBatchExt
 
         public static void Begin(SpriteBatch batch)
         {
-            batch.Begin(transformMatrix: Matrix);
+            batch.Begin(transformMatrix: Transformation);
         }
 
         public static void Begin(SpriteBatch batch, SpriteSortMode sortMode, BlendState blendState)
         {
-            batch.Begin(sortMode, blendState, transformMatrix: Matrix);
+            batch.Begin(sortMode, blendState, transformMatrix: Transformation);
         }
 
         public static void Begin(SpriteBatch batch, SpriteSortMode sortMode, BlendState blendState, SamplerState samplerState, DepthStencilState depthStencilState, RasterizerState rasterizerState)
         {
-            batch.Begin(sortMode, blendState, samplerState, depthStencilState, rasterizerState, null, Matrix);
+            batch.Begin(sortMode, blendState, samplerState, depthStencilState, rasterizerState, null, Transformation);
         }
 
         public static void Begin(SpriteBatch batch, SpriteSortMode sortMode, BlendState blendState, SamplerState samplerState, DepthStencilState depthStencilState, RasterizerState rasterizerState, Effect effect)
         {
-            batch.Begin(sortMode, blendState, samplerState, depthStencilState, rasterizerState, effect, Matrix);
+            batch.Begin(sortMode, blendState, samplerState, depthStencilState, rasterizerState, effect, Transformation);
         }
 
         public static void Begin(this SpriteBatch batch, Matrix transformMatrix)
         {
-            batch.Begin(transformMatrix: transformMatrix * Matrix);
+            batch.Begin(transformMatrix: transformMatrix * Transformation);
         }
 
         public static Vector2 Transform(this Vector2 screenPosition)

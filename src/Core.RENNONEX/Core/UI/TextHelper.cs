@@ -9,7 +9,7 @@ namespace RENNONEX.Core.UI
     /// </summary>
     public static class TextHelper
     {
-        public static Vector2 AlignedPosition(SpriteFont font, string text, Vector2 position, TextAlignment alignment, float scale)
+        private static Vector2 AlignedPosition(SpriteFont font, string text, Vector2 position, TextAlignment alignment, float scale)
         {
             float width = font.MeasureString(text).X * scale;
             if (alignment == TextAlignment.taCenter)
