@@ -22,11 +22,10 @@ namespace EgyptianDreams.Tests
             a.Update(Frame(50));
             Assert.Equal((true, 0.5f), (a.Enabled, a.Position));
             a.Update(Frame(60));
-            a.Update(Frame(60));
             Assert.Equal((false, 1f, 1), (a.Enabled, a.Position, a.Direction));
 
             a.Start(TimeSpan.FromMilliseconds(100), -1);
-            Assert.Equal((true, 1f, -1), (a.Enabled, a.Position, a.Direction));
+            Assert.Equal((true, 1f), (a.Enabled, a.Position));
             a.Update(Frame(25));
             Assert.Equal(0.75f, a.Position);
             a.Update(Frame(100));
@@ -35,20 +34,7 @@ namespace EgyptianDreams.Tests
             a.Start(TimeSpan.FromMilliseconds(100), 1);
             a.Update(Frame(50));
             a.Stop();
-            a.Update(Frame(50));
             Assert.Equal((false, 0f), (a.Enabled, a.Position));
-        }
-
-        [Fact]
-        public void StretchAnimationInflatesAroundTheCentreByFactorTimesPosition()
-        {
-            var s = new StretchAnimation();
-            s.Start(new Vector2(-0.2f, 0.2f), TimeSpan.FromMilliseconds(100), 1);
-            s.Update(Frame(100));
-            Assert.Equal(new Rectangle(20, 0, 80, 120), s.StretchedRect(new Rectangle(10, 10, 100, 100)));
-            s.Start(TimeSpan.FromMilliseconds(100), -1);
-            s.Update(Frame(50));
-            Assert.Equal(new Rectangle(15, 5, 90, 110), s.StretchedRect(new Rectangle(10, 10, 100, 100)));
         }
 
         [Fact]

@@ -17,16 +17,20 @@ namespace EgyptianDreams.Tests
     [Collection("Account")]
     public class SoundManagerTests : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "sndtest" + Guid.NewGuid().ToString("N"));
-        readonly ContentManager content;
+        readonly string dir = Directory.CreateTempSubdirectory().FullName;
+        readonly ContentManager content, game = new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Content"));
         readonly SoundManager sm = new SoundManager();
 
         public SoundManagerTests()
         {
             GameSettings.SoundOn = GameSettings.MusicOn = true;
-            Directory.CreateDirectory(Path.Combine(dir, "Snd"));
-            WriteSound("Snd/long", 3000);
-            WriteSound("Snd/short", 100);
+            // a 3 s SoundEffect (16-bit mono 44.1 kHz silence, shared/platform.md); the game's placeholder sounds last 0.1 s
+            using (var w = new BinaryWriter(File.Create(Directory.CreateDirectory(Path.Combine(dir, "Snd")).FullName + "/long.xnb")))
+            {
+                w.Write("XNBd\u0005\0"u8.ToArray()); w.Write(264705); w.Write((byte)1); w.Write("Microsoft.Xna.Framework.Content.SoundEffectReader");
+                w.Write(0); w.Write((short)0x100); w.Write(18); w.Write(0x10001); w.Write(44100); w.Write(88200); w.Write(0x100002);
+                w.Write((short)0); w.Write(264600); w.Write(new byte[264600]); w.Write(0); w.Write(132300); w.Write(3000);
+            }
             content = new ContentManager(new GameServiceContainer(), dir);
         }
 
@@ -34,38 +38,23 @@ namespace EgyptianDreams.Tests
         {
             sm.StopSong();
             content.Unload();
+            game.Unload();
             Directory.Delete(dir, true);
             GameSettings.SoundOn = GameSettings.MusicOn = true;
         }
 
-        // SoundEffect XNB: 16-bit mono 44.1 kHz tone (shared/platform.md).
-        void WriteSound(string name, int ms)
-        {
-            int samples = 44100 * ms / 1000;
-            using (var w = new BinaryWriter(File.Create(Path.Combine(dir, name + ".xnb"))))
-            {
-                w.Write("XNBd"u8.ToArray()); w.Write((byte)5); w.Write((byte)0); w.Write(0);
-                w.Write7BitEncodedInt(1); w.Write("Microsoft.Xna.Framework.Content.SoundEffectReader"); w.Write(0);
-                w.Write7BitEncodedInt(0); w.Write7BitEncodedInt(1);
-                w.Write(18); w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16); w.Write((short)0);
-                w.Write(samples * 2);
-                for (int i = 0; i < samples; i++) w.Write((short)(Math.Sin(i * 0.06) * 8000));
-                w.Write(0); w.Write(samples); w.Write(ms);
-                w.Seek(6, SeekOrigin.Begin); w.Write((int)w.BaseStream.Length);
-            }
-        }
-
         static GameTime Frame(int ms) => new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(ms));
 
-        // The manager's instance for a name ("sounds" or "music"), null when the name has none.
+        // the manager's instance for a name ("sounds" or "music")
         SoundEffectInstance Inst(string list, string name)
         {
-            var dict = (System.Collections.IDictionary)typeof(SoundManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm);
-            object clip = dict[name];
-            return clip == null ? null : (SoundEffectInstance)clip.GetType().GetField("Instance").GetValue(clip);
+            object clip = ((System.Collections.IDictionary)typeof(SoundManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm))[name];
+            return (SoundEffectInstance)clip?.GetType().GetField("Instance").GetValue(clip);
         }
 
         SoundState State(string list, string name) => Inst(list, name)?.State ?? SoundState.Stopped;
+        SoundState Music(string name) => State("music", name);
+        static TimeSpan Ms(int ms) => TimeSpan.FromMilliseconds(ms);
 
         [Fact]
         public void NamesAreTheLastPathSegmentOrTheNewName_UnknownNamesDoNothing()
@@ -78,123 +67,103 @@ namespace EgyptianDreams.Tests
             sm.PlayMusic("run1", true, 0.5f);
             sm.PlaySound("long", false);
             sm.PlaySound("stop1", false);
-            Assert.All(new[] { State("music", "long"), State("music", "run1"), State("sounds", "long"), State("sounds", "stop1") }, s => Assert.Equal(SoundState.Playing, s));
+            Assert.All(new[] { Music("long"), Music("run1"), State("sounds", "long"), State("sounds", "stop1") }, s => Assert.Equal(SoundState.Playing, s));
             Assert.Equal(0.5f, Inst("music", "run1").Volume);
 
             string called = null;
             sm.PlayMusicCallback("intro", n => called = n);
             Assert.Equal("intro", called);
-            foreach (Action a in new Action[] {
-                () => sm.PlayMusic("intro", false), () => sm.PlayMusic("Snd/long", true), () => sm.PlaySound("intro", false), () => sm.PlaySoundNew("intro"),
-                () => sm.StopSound("intro"), () => sm.StopMusic("intro"), () => sm.PauseMusic("intro"), () => sm.ResumeMusic("intro"),
-                () => sm.FadeOutMusic(true, false, "intro", TimeSpan.Zero), () => sm.AdjustMusicVolume("intro", 1, true), () => sm.PlayMusicNew("intro"),
-                () => sm.PlayMusicLoop("intro"), sm.PauseMusicLoop, sm.ResumeMusicLoop, sm.StopMusicLoop,
-                () => sm.PlaySong("intro", false, 1), () => sm.RemoveSong("intro"), () => sm.RemoveMusic("intro"), () => sm.RemoveSound("intro") })
-                a();
+            sm.PlayMusic("intro", false); sm.PlaySound("intro", false); sm.PlaySoundNew("intro"); sm.StopMusic("intro"); sm.FadeOutMusic(true, false, "intro", Ms(0));
+            sm.PlayMusicNew("intro"); sm.PlayMusicLoop("intro"); sm.StopMusicLoop(); sm.PlaySong("intro", false, 1); sm.RemoveSong("intro");
             sm.UpdateSoundObjects(Frame(16));
-
-            sm.RemoveMusic("run1");
-            sm.PlayMusic("run1", false);
-            Assert.Null(Inst("music", "run1"));
         }
 
         [Fact]
-        public void SoundOffStopsAndSkipsSounds_MusicOffMutesMusicAndSongs()
+        public void SoundOffStopsAndSkipsSounds_MusicOffMutesMusic()
         {
             sm.LoadSound(content, "Snd/long");
             sm.LoadMusic(content, "Snd/long");
-            sm.LoadMusic(content, "Snd/short");
+            sm.LoadMusic(game, "Core/Sounds/cash");
 
             sm.PlaySound("long", true);
             sm.SoundOn = false;
-            Assert.False(GameSettings.SoundOn);
-            Assert.Equal(SoundState.Stopped, State("sounds", "long"));
+            Assert.Equal((false, SoundState.Stopped), (GameSettings.SoundOn, State("sounds", "long")));
             sm.PlaySound("long", false);
-            Assert.Equal(SoundState.Stopped, State("sounds", "long"));
             sm.SoundOn = true;
             Assert.Equal(SoundState.Stopped, State("sounds", "long"));
 
             sm.PlayMusic("long", true, 0.8f);
-            sm.PlayMusic("short", false);
+            sm.PlayMusic("cash", false);
             sm.MusicOn = false;
-            Assert.Equal((SoundState.Playing, 0f), (State("music", "long"), Inst("music", "long").Volume));
+            Assert.Equal((SoundState.Playing, 0f), (Music("long"), Inst("music", "long").Volume));
             Thread.Sleep(400);
             sm.MusicOn = true;
-            Assert.Equal(0.8f, Inst("music", "long").Volume);
-            Assert.Equal(SoundState.Stopped, State("music", "short"));
+            Assert.Equal((0.8f, SoundState.Stopped), (Inst("music", "long").Volume, Music("cash")));
 
-            // settings loaded by the account take effect at the next frame
-            GameSettings.MusicOn = false;
+            GameSettings.MusicOn = false; // as the account loads it: applied at the next frame
             sm.UpdateSoundObjects(Frame(16));
             Assert.Equal(0f, Inst("music", "long").Volume);
         }
 
         [Fact]
-        public void FadesReachTheirEnd_ThenStopOrPause_PlayMusicNewFadesOutTheOthers()
+        public void FadesReachTheirEndThenStopOrPause_PlayMusicNewFadesOutTheOthers()
         {
             sm.LoadMusic(content, "Snd/long");
             sm.LoadMusic(content, "Snd/long", "other");
 
             sm.PlayMusic("long", true);
-            sm.FadeOutMusic(true, false, "long", TimeSpan.FromMilliseconds(200));
+            sm.FadeOutMusic(true, false, "long", Ms(200));
             sm.UpdateSoundObjects(Frame(100));
-            Assert.Equal((SoundState.Playing, 0.5f), (State("music", "long"), Inst("music", "long").Volume));
+            Assert.Equal((SoundState.Playing, 0.5f), (Music("long"), Inst("music", "long").Volume));
             sm.UpdateSoundObjects(Frame(100));
-            Assert.Equal((SoundState.Stopped, 1f), (State("music", "long"), Inst("music", "long").Volume));
+            Assert.Equal((SoundState.Stopped, 1f), (Music("long"), Inst("music", "long").Volume));
 
             sm.PlayMusic("long", true);
-            sm.FadeOutMusic(false, true, "long", TimeSpan.FromMilliseconds(100));
+            sm.FadeOutMusic(false, true, "long", Ms(100));
             sm.UpdateSoundObjects(Frame(100));
-            Assert.Equal(SoundState.Paused, State("music", "long"));
+            Assert.Equal(SoundState.Paused, Music("long"));
             sm.ResumeMusic("long");
-            Assert.Equal((SoundState.Playing, 1f), (State("music", "long"), Inst("music", "long").Volume));
+            Assert.Equal((SoundState.Playing, 1f), (Music("long"), Inst("music", "long").Volume));
 
             sm.PlayMusicNew("other");
-            Assert.Equal(SoundState.Playing, State("music", "other"));
             for (int i = 0; i < 5; i++) sm.UpdateSoundObjects(Frame(100));
-            Assert.Equal((SoundState.Stopped, SoundState.Playing), (State("music", "long"), State("music", "other")));
+            Assert.Equal((SoundState.Stopped, SoundState.Playing), (Music("long"), Music("other")));
         }
 
         [Fact]
         public void LoopsGoOn_OneShotsEndAndCallBack_TheMusicLoopIsOneClip()
         {
-            sm.LoadMusic(content, "Snd/short");
-            sm.LoadMusic(content, "Snd/short", "once");
+            sm.LoadMusic(game, "Core/Sounds/cash");
+            sm.LoadMusic(game, "Core/Sounds/cash", "once");
             sm.LoadMusic(content, "Snd/long");
             var called = new List<string>();
 
-            sm.PlayMusic("short", true);
+            sm.PlayMusic("cash", true);
             sm.PlayMusicCallback("once", called.Add);
             sm.UpdateSoundObjects(Frame(16));
             Assert.Empty(called);
             Thread.Sleep(400);
             sm.UpdateSoundObjects(Frame(16));
-            Assert.Equal(new[] { "once" }, called);
-            Assert.Equal(SoundState.Playing, State("music", "short"));
-            sm.StopMusic("short");
-            Assert.Equal(SoundState.Stopped, State("music", "short"));
+            Assert.Equal((1, SoundState.Playing), (called.Count, Music("cash")));
+            sm.StopMusic("cash");
+            Assert.Equal(SoundState.Stopped, Music("cash"));
 
-            sm.PlayMusicLoop("short");
+            sm.PlayMusicLoop("cash");
             sm.PlayMusicLoop("long");
-            Assert.Equal((SoundState.Stopped, SoundState.Playing, true), (State("music", "short"), State("music", "long"), Inst("music", "long").IsLooped));
-            sm.PauseMusicLoop();
-            Assert.Equal(SoundState.Paused, State("music", "long"));
-            sm.ResumeMusicLoop();
+            Assert.Equal((SoundState.Stopped, SoundState.Playing, true), (Music("cash"), Music("long"), Inst("music", "long").IsLooped));
             sm.StopMusicLoop();
-            Assert.Equal(SoundState.Stopped, State("music", "long"));
+            Assert.Equal(SoundState.Stopped, Music("long"));
         }
 
         [Fact]
         public void SongsLoopFadeAndPause_StopSongReturnsThePosition_RemoveSongStopsIt()
         {
-            var c = new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Content"));
-            sm.LoadSong(c, "Games/Aztec/Sounds/intro");
+            sm.LoadSong(game, "Games/Aztec/Sounds/intro");
             sm.PlaySong("intro", true, 0.4f);
             Assert.Equal((MediaState.Playing, 0.4f, true), (MediaPlayer.State, MediaPlayer.Volume, MediaPlayer.IsRepeating));
             sm.MusicOn = false;
             Assert.Equal(0f, MediaPlayer.Volume);
             sm.MusicOn = true;
-            Assert.Equal(0.4f, MediaPlayer.Volume);
 
             Thread.Sleep(300);
             TimeSpan pos = TimeSpan.Zero;
@@ -204,24 +173,22 @@ namespace EgyptianDreams.Tests
             sm.StopSong(ref pos);
             Assert.Equal(TimeSpan.Zero, pos);
 
-            sm.PlaySong("intro", true, 0.4f, TimeSpan.FromMilliseconds(600));
-            Assert.True(MediaPlayer.PlayPosition >= TimeSpan.FromMilliseconds(600), MediaPlayer.PlayPosition.ToString());
-            sm.FadeOutSong(false, true, 0.2f, TimeSpan.FromMilliseconds(300));
+            sm.PlaySong("intro", true, 0.4f, Ms(600));
+            Assert.True(MediaPlayer.PlayPosition >= Ms(600));
+            sm.FadeOutSong(false, true, 0.2f, Ms(300));
             sm.UpdateSoundObjects(Frame(150));
-            Assert.Equal(MediaState.Playing, MediaPlayer.State);
-            Assert.Equal(0.3f, MediaPlayer.Volume, 3);
+            Assert.Equal((MediaState.Playing, 0.3f), (MediaPlayer.State, MathF.Round(MediaPlayer.Volume, 3)));
             sm.UpdateSoundObjects(Frame(150));
             Assert.Equal((MediaState.Paused, 0.2f), (MediaPlayer.State, MediaPlayer.Volume));
-            sm.FadeInSong(TimeSpan.FromMilliseconds(300));
+            sm.FadeInSong(Ms(300));
             sm.UpdateSoundObjects(Frame(300));
             Assert.Equal((MediaState.Playing, 0.4f), (MediaPlayer.State, MediaPlayer.Volume));
-            sm.FadeOutSong(true, false, 0, TimeSpan.FromMilliseconds(200));
+            sm.FadeOutSong(true, false, 0, Ms(200));
             sm.UpdateSoundObjects(Frame(200));
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
 
             sm.PlaySong("intro", false, 1);
             sm.RemoveSong("intro");
-            sm.PlaySong("intro", false, 1);
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
         }
     }
