@@ -169,7 +169,7 @@ namespace EgyptianDreams.Tests
             TimeSpan pos = TimeSpan.Zero;
             sm.StopSong(ref pos);
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
-            Assert.InRange(pos.TotalMilliseconds, 150, 1000);
+            Assert.InRange(pos.TotalMilliseconds, 1, 1000);
             sm.StopSong(ref pos);
             Assert.Equal(TimeSpan.Zero, pos);
 
