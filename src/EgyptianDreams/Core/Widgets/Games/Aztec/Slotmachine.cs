@@ -760,7 +760,7 @@ namespace Aztec.Reels
 			}
 
 			// create stencil mask
-			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, stencilMask);
+			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, stencilMask, null);
 			try
 			{
 				for (int i = 0; i < slotLines.Count; i++)
@@ -780,7 +780,7 @@ namespace Aztec.Reels
 			}
 
 			// the reel slots
-			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, stencilTexture);
+			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, stencilTexture, null);
 			try
 			{
 				foreach (SlotLine line in this.slotLines)
@@ -791,7 +791,7 @@ namespace Aztec.Reels
 				spriteBatch.End();
 			}
 
-			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, stencilTexture);
+			spriteBatch.Begin(SpriteSortMode.Deferred, null, null, stencilTexture, null);
 			try
 			{
 				foreach (SlotLine line in this.slotLines)
