@@ -128,7 +128,7 @@ namespace Aztec.Reels
 
         public void LoadFeatureContent(ContentManager content)
         {
-            wildFrame = content.Load<Texture2D>("Games/Aztec/Textures/Feature/wildreel");
+            wildFrame = content.Load<Texture2D>("Games/Aztec/Textures/reellight");
         }
 
         public void UnloadFeatureContent()
@@ -407,11 +407,13 @@ namespace Aztec.Reels
 
         public void DrawScatter(SpriteBatch spriteBatch)
         {
-            reel.DrawScatter(spriteBatch, Bounds());
+            Rectangle rect = Bounds();
+            reel.DrawScatter(spriteBatch, rect);
 
-            // in the free games a reel holding a walking wild is framed
+            // in the free games the slots of a walking wild are framed
             if (wildFrame != null && stopped && values != null && values.WildMoved(index))
-                spriteBatch.Draw(wildFrame, Bounds(), FadeColor);
+                for (int slot = 0; slot < rows; slot++)
+                    spriteBatch.Draw(wildFrame, new Vector2(rect.X, rect.Y + slot * ReelInfo.ScaledHeight(index + 1)), null, FadeColor, 0f, Vector2.Zero, ReelInfo.Scale(index + 1), SpriteEffects.None, 0f);
         }
 
         public void DrawScatterReelRun(SpriteBatch spriteBatch)

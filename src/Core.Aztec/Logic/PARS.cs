@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("EgyptianDreams.Tests")]
 
 namespace Aztec.Logic
 {
