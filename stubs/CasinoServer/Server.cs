@@ -3,7 +3,7 @@
 // "login" creates the user (userID) or finds it; every other call needs a known user and stores its
 // arguments in the user's record (so "updatecredits" stores "credits", which the next login reads back);
 // "queryrandom" answers "numbers" (num random ints from min to max). The users are kept in a JSON file.
-// Usage: CasinoServer [prefix, default http://localhost:5080/] [users file, default casino-users.json]
+// Usage: CasinoServer prefix [users file, default casino-users.json]; prefix = the game's setting src/Content/CasinoServer.txt
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,9 +94,8 @@ namespace CasinoServer
 
         static void Main(string[] args)
         {
-            string prefix = args.Length > 0 ? args[0] : "http://localhost:5080/";
-            new Server(prefix, args.Length > 1 ? args[1] : "casino-users.json").Start();
-            Console.WriteLine("Casino server listening on " + prefix);
+            new Server(args[0], args.Length > 1 ? args[1] : "casino-users.json").Start();
+            Console.WriteLine("Casino server listening on " + args[0]);
             Thread.Sleep(Timeout.Infinite);
         }
     }
