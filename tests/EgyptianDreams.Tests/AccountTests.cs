@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -16,6 +17,16 @@ using Xunit;
 
 namespace EgyptianDreams.Tests
 {
+    static class SaveLocation
+    {
+        // The account is saved in the user's data folder: for every test of this assembly a temporary one.
+        [ModuleInitializer]
+        internal static void Init()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+        }
+    }
+
     // PlayerAccount.Instance, the settings and the store are process-wide: these tests run one after another.
     [Collection("Account")]
     public class PlayerTests
@@ -122,13 +133,7 @@ namespace EgyptianDreams.Tests
     [Collection("Account")]
     public class AccountTests
     {
-        static readonly string home = Directory.CreateTempSubdirectory().FullName;
-
-        static AccountTests()
-        {
-            // the save lives in the user's data folder: never the real user's here
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-        }
+        static readonly string home = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
         class HostActivity : Activity
         {
