@@ -387,7 +387,7 @@ namespace RENNONEX.UI
 		/// Zeigt die angegebenen Buttons an, alle anderen werden ausgeblendet und gesperrt
 		/// </summary>
 		/// <param name="buttons">Die Buttons, die sichtbar sein sollen</param>
-		public void SwitchButton(SlotGameBarButton2[] buttons)
+		public void SwitchButton(params SlotGameBarButton2[] buttons)
 		{
 			for (int i = this.buttons.GetLowerBound(0); i <= this.buttons.GetUpperBound(0); i++)
 			{

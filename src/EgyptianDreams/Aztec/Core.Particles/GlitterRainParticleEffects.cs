@@ -51,6 +51,22 @@ namespace Aztec.Core.Particles
             items.Add(star);
         }
 
+        public void AddRandomFlow(Color color, int x1, int y1, int x2, int y2)
+        {
+            Particle p = new Particle();
+            p.Texture = textureParticle;
+            p.BirthColor = color;
+            p.DeathColor = Color.White;
+            p.BirthScale = CasinoRNG.GetNumberRange(40, 90) / 100f;
+            p.DeathScale = p.BirthScale * 0.5f;
+            p.Gravity = CasinoRNG.GetNumberRange(10, 30) / 10f;
+            p.Speed = new Vector2(CasinoRNG.GetNumberRange(-10, 10) / 10f, 0);
+            p.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(800, 1800));
+            p.Position = new Vector2(CasinoRNG.GetNumberRange(x1, x2), CasinoRNG.GetNumberRange(y1, y2));
+            p.StartAt(TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(0, 600)));
+            items.Add(p);
+        }
+
         protected void AddTouchParticle(Vector2 pos)
         {
             color = Color.White;

@@ -9,7 +9,7 @@ namespace Aztec.Objects
 {
     public class FeatureParticles : Widget
     {
-        GlitterEffects particle;
+        GlitterRainParticleEffects particle;
 
 
         bool enabled;
@@ -44,7 +44,7 @@ namespace Aztec.Objects
             : base(manager, parent)
         {
             ManualLoading = true;
-            particle = new GlitterEffects(manager, this);
+            particle = new GlitterRainParticleEffects(manager, this);
             particle.AutoEmit = false;
         }
 
