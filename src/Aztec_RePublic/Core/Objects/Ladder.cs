@@ -19,7 +19,8 @@ namespace Aztec.Core.Objects
     /// <summary>
     /// The gamble ladder. Start(win) slides it in from StartPosition with the steps win, 2*win, 4*win …
     /// up to the first one at or above the gamble limit (PlayerLogic.GambleLimit), a "0" step below
-    /// them, and the win lit. Each Push lets the light switch between the next step up and the 0 step
+    /// them, and the win lit. It shows 8 steps (texture: 8 rows normal, then 8 rows lit): the 0 step at
+    /// the bottom, above it the lit value and the next steps up (the view moves up with each win). Each Push lets the light switch between the next step up and the 0 step
     /// (every SwitchTime, a random 12-19 times); where it stops decides: a win doubles Punkte (on the top
     /// step the ladder only collects), a loss sets Punkte to 0, raises OnLoose and, LooseTime later,
     /// hides the ladder and raises AfterLoose. Its own buttons raise OnClickGamble (the owner then calls
@@ -30,13 +31,12 @@ namespace Aztec.Core.Objects
         public static readonly TimeSpan SwitchTime = TimeSpan.FromMilliseconds(110);
         public static readonly TimeSpan LooseTime = TimeSpan.FromMilliseconds(1500);
         private static readonly TimeSpan SlideTime = TimeSpan.FromMilliseconds(300);
-        private const int PanelWidth = 1042, PlateWidth = 420, ItemHeight = 36, Margin = 24;
+        private const int Rows = 8;
 
         private static volatile bool isLoading;
 
         private string textureName;
         private Texture2D texture;
-        private Texture2D blank;
         private SpriteFont font;
         private LadderItemList items = new LadderItemList();
         private LadderButton btnGamble;
@@ -46,7 +46,8 @@ namespace Aztec.Core.Objects
         private SimpleTimer timer = new SimpleTimer();
         private TimeBasedAnimation slide = new TimeBasedAnimation();
         private Vector2 startPosition;
-        private Rectangle panel;
+        private Vector2 position;
+        private int stepHeight = 60;
         private int current;
         private int switches;
         private int punkte;
@@ -118,6 +119,7 @@ namespace Aztec.Core.Objects
 
             current = 1;
             items[current].Hot = true;
+            Arrange();
             punkte = value;
             gameOver = false;
             state = items.Count == 2 ? LadderState.TopWin : LadderState.None;
@@ -154,14 +156,20 @@ namespace Aztec.Core.Objects
             LadderItem item = new LadderItem();
             item.ItemType = type;
             item.Value = value;
-            item.Height = ItemHeight;
-            if (texture != null)
-            {
-                int w = texture.Width / 2, h = texture.Height / 2, y = type == LadderItemType.Playoff ? h : 0;
-                item.SourceRect = new Rectangle(0, y, w, h);
-                item.SourceRectHot = new Rectangle(w, y, w, h);
-            }
             return item;
+        }
+
+        // rows from the top of the texture: the 0 step in the last row, the lit value above it, then the steps up
+        private void Arrange()
+        {
+            int width = texture != null ? texture.Width : 0;
+            for (int i = 0; i < items.Count; i++)
+            {
+                int row = i == 0 ? Rows - 1 : Rows - 2 - (i - current);
+                items[i].Height = row >= 0 && (i == 0 || row < Rows - 1) ? stepHeight : 0;
+                items[i].SourceRect = new Rectangle(0, row * stepHeight, width, stepHeight);
+                items[i].SourceRectHot = new Rectangle(0, (Rows + row) * stepHeight, width, stepHeight);
+            }
         }
 
         private void Collect(bool raiseEvent)
@@ -207,6 +215,7 @@ namespace Aztec.Core.Objects
                 items[current].Hot = false;
                 current++;
                 punkte = next.Value;
+                Arrange();
                 state = current == items.Count - 1 ? LadderState.TopWin : LadderState.None;
                 manager.SoundManager.PlaySound("cash", false);
             }
@@ -228,8 +237,8 @@ namespace Aztec.Core.Objects
             if (CanLoadContent)
             {
                 texture = content.Load<Texture2D>(textureName);
-                blank = content.Load<Texture2D>("Core/Textures/blank");
-                font = content.Load<SpriteFont>("Menu/fontMenu");
+                stepHeight = texture.Height / (2 * Rows);
+                font = content.Load<SpriteFont>("Gamebar/fontStatus");
                 btnGamble.ManualLoadContent(content);
                 btnCollect.ManualLoadContent(content);
             }
@@ -238,7 +247,6 @@ namespace Aztec.Core.Objects
         public override void UnLoadContent()
         {
             texture = null;
-            blank = null;
             font = null;
             btnGamble.UnLoadContent();
             btnCollect.UnLoadContent();
@@ -248,6 +256,9 @@ namespace Aztec.Core.Objects
 
         public override void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
+            if (!Visible)
+                return;
+
             // the owner has already collected on the back key (GameScreen.ExitLadderGame): just leave
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed && CanCollect)
                 Collect(false);
@@ -274,12 +285,10 @@ namespace Aztec.Core.Objects
                 }
             }
 
-            int height = items.Count * ItemHeight + 2 * Margin;
-            Vector2 target = new Vector2(startPosition.X, Math.Max(20, (940 - height) / 2));
-            Vector2 position = Vector2.Lerp(startPosition, target, MathHelper.SmoothStep(0, 1, slide.Position));
-            panel = new Rectangle((int)position.X, (int)position.Y, PanelWidth, height);
-            btnGamble.Position = new Vector2(panel.X + 40, panel.Center.Y - btnGamble.Bounds.Height / 2);
-            btnCollect.Position = new Vector2(panel.Right - 40 - btnCollect.Bounds.Width, panel.Center.Y - btnCollect.Bounds.Height / 2);
+            position = Vector2.Lerp(startPosition, new Vector2(startPosition.X, 200), MathHelper.SmoothStep(0, 1, slide.Position));
+            float bottom = position.Y + Rows * stepHeight + 20;
+            btnGamble.Position = new Vector2(position.X, bottom);
+            btnCollect.Position = new Vector2(position.X + (texture != null ? texture.Width : 0) - btnCollect.Bounds.Width, bottom);
 
             btnGamble.Update(gameTime);
             btnCollect.Update(gameTime);
@@ -291,25 +300,20 @@ namespace Aztec.Core.Objects
             if (texture == null)
                 return;
 
-            float alpha = FadeColor.A / 255f;
             SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                Rectangle frame = panel;
-                frame.Inflate(4, 4);
-                spriteBatch.Draw(blank, frame, Color.Goldenrod * alpha);
-                spriteBatch.Draw(blank, panel, Color.Black * (0.85f * alpha));
-
-                for (int i = 0; i < items.Count; i++)
+                spriteBatch.Draw(texture, position, new Rectangle(0, 0, texture.Width, Rows * stepHeight), FadeColor);
+                foreach (LadderItem item in items)
                 {
-                    LadderItem item = items[i];
-                    Rectangle plate = new Rectangle(panel.Center.X - PlateWidth / 2, panel.Bottom - Margin - (i + 1) * ItemHeight + 2, PlateWidth, ItemHeight - 4);
-                    spriteBatch.Draw(texture, plate, item.Hot ? item.SourceRectHot : item.SourceRect, FadeColor);
-
+                    if (item.Height == 0)
+                        continue;
+                    Vector2 pos = position + new Vector2(0, item.SourceRect.Y);
+                    if (item.Hot)
+                        spriteBatch.Draw(texture, pos, item.SourceRectHot, FadeColor);
                     string text = item.Value.ToString();
-                    Vector2 size = font.MeasureString(text);
-                    float scale = Math.Min(1f, (ItemHeight - 6) / size.Y);
-                    spriteBatch.DrawString(font, text, new Vector2(plate.Center.X, plate.Center.Y), (item.Hot ? Color.Black : Color.Gold) * alpha, 0, size / 2, scale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, text, pos + new Vector2(item.SourceRect.Width, item.Height) / 2 - font.MeasureString(text) / 2,
+                        (item.Hot ? Color.Black : Color.Gold) * (FadeColor.A / 255f));
                 }
             }
             finally

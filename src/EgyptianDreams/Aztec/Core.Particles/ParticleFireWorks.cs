@@ -58,7 +58,7 @@ namespace Aztec.Core.Particles
                 p.Texture = texture;
                 p.BirthColor = color;
                 p.DeathColor = Color.Lerp(color, Color.White, 0.5f);
-                p.BirthScale = CasinoRNG.GetNumberRange(60, 100) / 100f;
+                p.BirthScale = CasinoRNG.GetNumberRange(80, 150) / 100f;
                 p.DeathScale = p.BirthScale * 0.3f;
                 p.Gravity = -0.8f;
                 p.Speed = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * speed;
@@ -74,7 +74,7 @@ namespace Aztec.Core.Particles
         {
             if (CanLoadContent)
             {
-                texture = content.Load<Texture2D>("Core/Textures/particlestar");
+                texture = content.Load<Texture2D>("Core/Textures/particlefirework");
             }
         }
 

@@ -35,7 +35,7 @@ namespace Aztec.Objects
         public DialogBoxType DialogType { get; private set; }
 
         public DialogBox(IWidgetManager manager, IWidget parent, Slotmachine slotmachine)
-            : base(manager, parent)
+            : base(manager, parent, "Games/Aztec/Textures/Feature/dialogbox", false)
         {
             this.slotmachine = slotmachine;
         }
@@ -51,15 +51,13 @@ namespace Aztec.Objects
             switch (type)
             {
                 case DialogBoxType.FeatureStart:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature"),
-                        String.Format("{0} FREE GAMES  -  ALL WINS x{1}", slotmachine.FreeGames, OddsTable.FreeSpinsMultiplier(freispiele)));
+                    Open((int)type, slotmachine.FreeGames.ToString(), String.Format("ALL WINS x{0}", OddsTable.FreeSpinsMultiplier(freispiele)));
                     break;
                 case DialogBoxType.FeatureRetrigger:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature_retrigger"), slotmachine.FreeGames + " FREE GAMES");
+                    Open((int)type, slotmachine.FreeGames.ToString(), MultiLanguageSupport.GetLocalizedString("status_feature_retrigger"));
                     break;
                 case DialogBoxType.FeatureEnd:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature_end"),
-                        String.Format(MultiLanguageSupport.GetLocalizedString("gamepays_feature"), FeatureGewinn));
+                    Open((int)type, FeatureGewinn.ToString(), MultiLanguageSupport.GetLocalizedString("status_feature_end"));
                     break;
             }
             return true;

@@ -1,4 +1,3 @@
-using System;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Localization;
 
@@ -15,7 +14,7 @@ namespace Aztec.Objects
         public int FreeSpins;
 
         public FeatureDialogbox(IWidgetManager manager, IWidget parent)
-            : base(manager, parent)
+            : base(manager, parent, "Games/Aztec/Textures/Feature/featuredlg", true)
         {
         }
 
@@ -24,14 +23,13 @@ namespace Aztec.Objects
             switch (type)
             {
                 case FeatureDlgType.Win:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature_end"),
-                        String.Format(MultiLanguageSupport.GetLocalizedString("gamepays_feature"), PunkteGewinn));
+                    Open((int)type, PunkteGewinn.ToString(), MultiLanguageSupport.GetLocalizedString("status_feature_end"));
                     break;
                 case FeatureDlgType.End:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature_end"), FreeSpins + " FREE GAMES PLAYED");
+                    Open((int)type, FreeSpins.ToString(), MultiLanguageSupport.GetLocalizedString("status_feature_end"));
                     break;
                 case FeatureDlgType.Retrigger:
-                    Open(MultiLanguageSupport.GetLocalizedString("status_feature_retrigger"), "+" + FreeSpins + " FREE GAMES");
+                    Open((int)type, "+" + FreeSpins, MultiLanguageSupport.GetLocalizedString("status_feature_retrigger"));
                     break;
             }
         }

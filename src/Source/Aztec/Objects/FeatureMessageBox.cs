@@ -6,36 +6,45 @@ using Microsoft.Xna.Framework.Graphics;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Widgets;
+using SpriteSheetRuntime;
 
 namespace Aztec.Objects
 {
     /// <summary>
-    /// The panel shared by the feature dialogs (DialogBox, FeatureDialogbox): a framed box over the
-    /// reels with a title and a text, sparkling stars (DialogParticleEffects) while it opens.
+    /// The panel shared by the feature dialogs (DialogBox, FeatureDialogbox): a sprite-sheet frame
+    /// (its title is part of the art) centred over the reels, optionally on the light frame 0, with a
+    /// number and a text line, and sparkling stars (DialogParticleEffects) while it opens.
     /// Its content is loaded manually (the "feature" content).
     /// </summary>
     public abstract class FeatureMessageBox : Widget
     {
         protected static readonly TimeSpan FadeTime = TimeSpan.FromMilliseconds(300);
-        private static readonly Rectangle Panel = new Rectangle(620, 308, 680, 325);
+        private static readonly Vector2 Center = new Vector2(960, 470);
 
-        private Texture2D blank;
-        private SpriteFont font;
+        private string sheetName;
+        private bool light;
+        private SpriteSheet sheet;
+        private SpriteFont fontNumber;
+        private SpriteFont fontText;
         private DialogParticleEffects stars;
-        private string title = "";
+        private int frame;
+        private string number = "";
         private string text = "";
 
-        protected FeatureMessageBox(IWidgetManager manager, IWidget parent)
+        protected FeatureMessageBox(IWidgetManager manager, IWidget parent, string sheetName, bool light)
             : base(manager, parent)
         {
+            this.sheetName = sheetName;
+            this.light = light;
             ManualLoading = true;
             stars = new DialogParticleEffects(manager, this);
-            stars.EmitterPosition = new Vector2(Panel.X, Panel.Y);
+            stars.EmitterPosition = Center - new Vector2(340, 160);
         }
 
-        protected void Open(string title, string text)
+        protected void Open(int frame, string number, string text)
         {
-            this.title = title;
+            this.frame = frame;
+            this.number = number;
             this.text = text;
             stars.Start(TimeSpan.FromMilliseconds(1500));
             FadeInTransition(FadeTime);
@@ -53,16 +62,18 @@ namespace Aztec.Objects
         {
             if (CanLoadContent)
             {
-                blank = content.Load<Texture2D>("Core/Textures/blank");
-                font = content.Load<SpriteFont>("Menu/fontMenu");
+                sheet = content.Load<SpriteSheet>(sheetName);
+                fontNumber = content.Load<SpriteFont>("Games/Aztec/Textures/Feature/fontFeature");
+                fontText = content.Load<SpriteFont>("Gamebar/fontStatus");
                 stars.LoadContent(content);
             }
         }
 
         public override void UnLoadContent()
         {
-            blank = null;
-            font = null;
+            sheet = null;
+            fontNumber = null;
+            fontText = null;
             stars.UnLoadContent();
             base.UnLoadContent();
         }
@@ -75,19 +86,17 @@ namespace Aztec.Objects
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            if (font == null)
+            if (sheet == null)
                 return;
 
-            float alpha = FadeColor.A / 255f;
             SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                Rectangle frame = Panel;
-                frame.Inflate(6, 6);
-                spriteBatch.Draw(blank, frame, Color.Goldenrod * alpha);
-                spriteBatch.Draw(blank, Panel, new Color(40, 20, 5) * (0.92f * alpha));
-                DrawCentered(spriteBatch, title, Panel.Y + 80, Color.Gold * alpha);
-                DrawCentered(spriteBatch, text, Panel.Y + 200, Color.White * alpha);
+                if (light)
+                    DrawFrame(spriteBatch, (int)FeatureDlgElement.Light);
+                DrawFrame(spriteBatch, frame);
+                DrawCentered(spriteBatch, fontNumber, number, Center.Y + 40);
+                DrawCentered(spriteBatch, fontText, text, Center.Y + 150);
             }
             finally
             {
@@ -105,11 +114,15 @@ namespace Aztec.Objects
             }
         }
 
-        private void DrawCentered(SpriteBatch spriteBatch, string line, int centerY, Color color)
+        private void DrawFrame(SpriteBatch spriteBatch, int index)
         {
-            Vector2 size = font.MeasureString(line);
-            float scale = Math.Min(1f, (Panel.Width - 40) / size.X);
-            spriteBatch.DrawString(font, line, new Vector2(Panel.Center.X, centerY), color, 0, size / 2, scale, SpriteEffects.None, 0);
+            Rectangle source = sheet.SourceRectangle(index);
+            spriteBatch.Draw(sheet.Texture, Center - new Vector2(source.Width, source.Height) / 2, source, FadeColor);
+        }
+
+        private void DrawCentered(SpriteBatch spriteBatch, SpriteFont font, string line, float centerY)
+        {
+            spriteBatch.DrawString(font, line, new Vector2(Center.X, centerY) - font.MeasureString(line) / 2, FadeColor);
         }
     }
 }

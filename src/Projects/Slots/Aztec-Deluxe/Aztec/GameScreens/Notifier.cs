@@ -18,7 +18,7 @@ namespace Aztec.GameScreens
         private static readonly TimeSpan FadeTime = TimeSpan.FromMilliseconds(200);
 
         private SpriteFont font;
-        private Texture2D blank;
+        private Texture2D panel;
         private string text = "";
         private SimpleTimer timer = new SimpleTimer();
 
@@ -36,14 +36,14 @@ namespace Aztec.GameScreens
 
         public override void LoadContent(ContentManager content)
         {
-            font = content.Load<SpriteFont>("Menu/fontMenu");
-            blank = content.Load<Texture2D>("Core/Textures/blank");
+            font = content.Load<SpriteFont>("Gamebar/fontMessage");
+            panel = content.Load<Texture2D>("Core/Textures/notifier");
         }
 
         public override void UnLoadContent()
         {
             font = null;
-            blank = null;
+            panel = null;
             base.UnLoadContent();
         }
 
@@ -63,13 +63,12 @@ namespace Aztec.GameScreens
             if (font == null)
                 return;
 
-            Vector2 size = font.MeasureString(text);
-            Vector2 pos = new Vector2(960, 420) - size / 2;
+            Vector2 center = new Vector2(960, 420);
             SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                spriteBatch.Draw(blank, new Rectangle((int)pos.X - 40, (int)pos.Y - 20, (int)size.X + 80, (int)size.Y + 40), Color.Black * (0.7f * FadeColor.A / 255f));
-                spriteBatch.DrawString(font, text, pos, FadeColor);
+                spriteBatch.Draw(panel, center - new Vector2(panel.Width, panel.Height) / 2, FadeColor);
+                spriteBatch.DrawString(font, text, center - font.MeasureString(text) / 2, FadeColor);
             }
             finally
             {
