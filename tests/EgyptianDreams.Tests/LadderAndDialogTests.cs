@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Aztec.Core.Objects;
 using Aztec.GameScreens;
 using Aztec.Objects;
 using Microsoft.Xna.Framework;
@@ -81,6 +82,113 @@ namespace EgyptianDreams.Tests
                 total += step;
                 widget.Update(new GameTime(total, step));
             }
+        }
+
+        // Start(win) and one Push: the result is either the doubled win or 0 (OnLoose, then AfterLoose hides the ladder).
+        static bool Gamble(Ladder ladder, int win, out int loose, out int afterLoose)
+        {
+            int l = 0, a = 0;
+            EventHandler onLoose = (s, e) => l++, onAfter = (s, e) => a++;
+            ladder.OnLoose += onLoose;
+            ladder.AfterLoose += onAfter;
+            ladder.Start(win);
+            ladder.Push();
+            Assert.False(ladder.CanCollect);
+            Run(ladder, TimeSpan.FromSeconds(5), () => ladder.CanCollect || ladder.GameOver);
+            bool won = !ladder.GameOver;
+            if (!won)
+            {
+                Assert.Equal(1, l);
+                Assert.Equal(0, a);
+                Run(ladder, Ladder.LooseTime + TimeSpan.FromMilliseconds(40));
+            }
+            ladder.OnLoose -= onLoose;
+            ladder.AfterLoose -= onAfter;
+            loose = l;
+            afterLoose = a;
+            return won;
+        }
+
+        static void WinOnce(Ladder ladder, int win)
+        {
+            for (int n = 0; n < 100; n++)
+                if (Gamble(ladder, win, out _, out _))
+                    return;
+            Assert.Fail("no win in 100 gambles");
+        }
+
+        [Fact]
+        public void LadderWinDoublesLossEndsAtZero()
+        {
+            var ladder = new Ladder(manager, null, "unused");
+            bool sawWin = false, sawLoss = false;
+            for (int n = 0; n < 200 && !(sawWin && sawLoss); n++)
+            {
+                if (Gamble(ladder, 100, out int loose, out int afterLoose))
+                {
+                    Assert.Equal(200, ladder.Punkte);
+                    Assert.True(ladder.CanCollect);
+                    sawWin = true;
+                }
+                else
+                {
+                    Assert.Equal(0, ladder.Punkte);
+                    Assert.Equal(1, afterLoose);
+                    Assert.False(ladder.Visible);
+                    sawLoss = true;
+                }
+            }
+            Assert.True(sawWin && sawLoss);
+        }
+
+        [Fact]
+        public void LadderTopStepOnlyCollects()
+        {
+            var ladder = new Ladder(manager, null, "unused");
+            ladder.Start(20000);                    // already above the gamble limit: nothing to gamble
+            ladder.Push();
+            Assert.True(ladder.CanCollect);
+
+            WinOnce(ladder, 7000);
+            Assert.Equal(14000, ladder.Punkte);     // 14000 reaches the gamble limit (PlayerLogic.GambleLimit)
+            ladder.Push();
+            Assert.True(ladder.CanCollect);
+            Run(ladder, TimeSpan.FromSeconds(3));
+            Assert.Equal(14000, ladder.Punkte);
+        }
+
+        [Fact]
+        public void LadderButtonsGambleAndCollectTheValue()
+        {
+            GameThread.Run(() =>
+            {
+                var ladder = new Ladder(manager, null, "Core/Textures/ladder/en/ladder") { StartPosition = new Vector2(439, -480), Visible = false };
+                int gambles = 0, collects = 0;
+                ladder.OnClickGamble += (s, e) => gambles++;
+                ladder.OnClickCollect += (s, e) => collects++;
+                manager.AddWidget(ladder);
+                manager.FocusWidget(ladder);
+                ladder.BeginLoading();
+                Assert.True(Ladder.IsLoading);
+                game.Frames(5000, () => !Ladder.IsLoading);
+                ladder.Start(100);
+                game.Frames(400);
+
+                Tap(439 + 120, 750);                    // Gamble (buttons 240x100 below the 8 steps of 60 at y 200)
+                Assert.Equal((1, 0, 100), (gambles, collects, ladder.Punkte));
+                Tap(439 + 1040 - 120, 750);             // Collect
+                Assert.Equal((1, 1, 100), (gambles, collects, ladder.Punkte));
+                game.Frames(400);
+                Assert.False(ladder.Visible);
+                manager.RemoveWidget(ladder);
+            });
+        }
+
+        void Tap(int x, int y)
+        {
+            Stubs.Host.Touch(1, TouchLocationState.Pressed, new Vector2(x, y));
+            Stubs.Host.Touch(1, TouchLocationState.Released, new Vector2(x, y));
+            game.Frames(300);
         }
 
         [Fact]
