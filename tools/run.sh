@@ -7,7 +7,7 @@ export ALSOFT_DRIVERS=${ALSOFT_DRIVERS-null}
 if [ -f stubs/CasinoServer/CasinoServer.csproj ]; then
     dotnet build -v q stubs/CasinoServer/CasinoServer.csproj >/dev/null || exit 1
     mkdir -p out
-    (cd out && exec dotnet ../stubs/CasinoServer/bin/Debug/net10.0/CasinoServer.dll) & server=$!
+    (cd out && exec dotnet ../stubs/CasinoServer/bin/Debug/net10.0/CasinoServer.dll "$(head -n1 ../src/Content/CasinoServer.txt)" casino-users.json) & server=$!
     trap 'kill $server' EXIT
 fi
 dotnet run --project stubs/Launcher/Launcher.csproj
