@@ -8,6 +8,7 @@ if [ -z "$DISPLAY" ]; then
 fi
 if [ -n "$WITH_WM" ]; then openbox & wm=$!; sleep 1; fi
 log=$(mktemp)
+dotnet build -v q -nologo -clp:ErrorsOnly stubs/Launcher/Launcher.csproj || exit 1
 dotnet test tests/EgyptianDreams.Tests "$@" 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 [ -n "$wm" ] && kill $wm

@@ -137,6 +137,7 @@ namespace Aztec
 			// Load start screen after initial loading.
 			loadingScreen = new LoadingScreen(widgetManager, null);
             loadingScreen.ContentName = "startscreen";
+            loadingScreen.AfterOutTransition += loadingScreen_AfterOutTransition;
             loadingScreen.FadeInTransition(TimeSpan.FromSeconds(1));
 			
 			widgetManager.AddWidget (gamescreen);

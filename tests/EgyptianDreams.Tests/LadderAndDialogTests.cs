@@ -210,6 +210,29 @@ namespace EgyptianDreams.Tests
         }
 
         [Fact]
+        public void DialogBoxOpensOnceAndClosesAfterItsTime()
+        {
+            var box = new DialogBox(manager, null, null);
+            var outs = 0;
+            box.AfterOutTransition += (s, e) => outs++;
+            box.FeatureGewinn = 1234;
+            for (int round = 0; round < 2; round++)
+            {
+                Assert.True(box.ShowMessageBox(DialogBoxType.FeatureEnd));   // opens: true once
+                Assert.False(box.ShowMessageBox(DialogBoxType.FeatureEnd));  // open: false
+                Run(box, DialogBox.ShowTime - TimeSpan.FromMilliseconds(100));
+                Assert.False(box.EndMessageBox(false));
+                Assert.True(box.Visible);
+                Run(box, TimeSpan.FromMilliseconds(200));
+                Assert.True(box.EndMessageBox(false));                       // shown long enough: closes
+                Run(box, TimeSpan.FromMilliseconds(400));
+                Assert.False(box.Visible);
+                Assert.Equal(round + 1, outs);
+                Assert.Equal(DialogBoxType.FeatureEnd, box.DialogType);
+            }
+        }
+
+        [Fact]
         public void NotifierHidesAfterTheDuration()
         {
             var notifier = new Notifier(manager, null);

@@ -1,5 +1,6 @@
 using System;
 using Aztec.Logic;
+using Aztec.Reels;
 using Microsoft.Xna.Framework;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Localization;
