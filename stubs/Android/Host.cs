@@ -18,7 +18,8 @@ namespace Stubs
         static IntPtr sdl, joystick;
         static int joystickIndex = -1;
         static Activity activity;
-        static bool focused, mouseDown;
+        static bool focused, mouseDown, backDown;
+        static BackRelease backRelease;
 
         // Hooks MonoGame's SDL event stream (once): mouse, Escape and focus reach the game/activity from then on.
         public static void Install(Activity focusActivity = null)
@@ -60,6 +61,22 @@ namespace Stubs
             joystick = ((delegate* unmanaged<int, IntPtr>)Sdl("SDL_JoystickOpen"))(joystickIndex);
         }
 
+        // The back key as MonoGame Android reports it: Back reads pressed for one Update (released at once after it).
+        static void BackKey()
+        {
+            SetBack(true);
+            backDown = true;
+            if (backRelease != null) return;
+            var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            game.Components.Add(backRelease = new BackRelease(game));
+        }
+
+        sealed class BackRelease : GameComponent
+        {
+            public BackRelease(Game game) : base(game) { }
+            public override void Update(GameTime gameTime) { if (backDown) { backDown = false; Back(false); } }
+        }
+
         // SDL2 event layouts: type at 0; window event id at 12; key repeat at 13, scancode at 16;
         // mouse motion state at 16, button at 16; mouse x, y at 20, 24.
         [UnmanagedCallersOnly]
@@ -73,8 +90,8 @@ namespace Stubs
                 if (e[12] == 12 && !focused) { focused = true; if (activity != null) activity.PerformResume(); }
                 else if (e[12] == 13 && focused) { focused = false; if (activity != null) activity.PerformPause(); }
             }
-            else if ((type == 0x300 || type == 0x301) && *(int*)(e + 16) == 41 && e[13] == 0) // Escape down/up
-                SetBack(type == 0x300);
+            else if (type == 0x300 && *(int*)(e + 16) == 41 && e[13] == 0) // Escape down
+                BackKey();
             else if (type == 0x401 && e[16] == 1) { mouseDown = true; Touch(0, TouchLocationState.Pressed, position); }
             else if (type == 0x400 && mouseDown) Touch(0, TouchLocationState.Moved, position);
             else if (type == 0x402 && e[16] == 1 && mouseDown) { mouseDown = false; Touch(0, TouchLocationState.Released, position); }

@@ -150,7 +150,7 @@ static class Program
             Img.Panel(40, 150, 0xFFFFFF, null), Img.Panel(40, 300, 0xFFFFFF, null), Img.Panel(40, 300, 0xFFFFFF, null) });
         Xnb.Sheet("Games/Egypt/Textures/winfield", new[] { Img.Panel(1092, 400, 0x3E2723, "WIN FIELD") });
         Xnb.Sheet(AT + "Feature/featuredlg", new[] { Img.Hollow(900, 560, 0xFFD600, 12),
-            Dialog(0x4A148C, "FREE GAMES WON"), Dialog(0x1A237E, "FEATURE END\nTOTAL WIN"), Dialog(0x880E4F, "RETRIGGER\nMORE FREE GAMES") });
+            Dialog(0x4A148C, "FEATURE END\nTOTAL WIN"), Dialog(0x1A237E, "FEATURE END\nFREE GAMES PLAYED"), Dialog(0x880E4F, "RETRIGGER\nMORE FREE GAMES") });
         Xnb.Sheet(AT + "Feature/dialogbox", new[] {
             Dialog(0x4A148C, "FREE GAMES\nFEATURE START"), Dialog(0x880E4F, "FEATURE\nRETRIGGER"), Dialog(0x1A237E, "FEATURE END") });
 

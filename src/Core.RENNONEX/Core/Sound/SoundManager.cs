@@ -436,6 +436,8 @@ namespace RENNONEX.Core.Sound
                 songVolume = volume;
                 SetSongLevel(volume);
                 MediaPlayer.IsRepeating = loop;
+                if (song.Duration > TimeSpan.Zero)
+                    playPosition = TimeSpan.FromTicks(playPosition.Ticks % song.Duration.Ticks); // the end is the start again
                 MediaPlayer.Play(song, playPosition > TimeSpan.Zero ? playPosition : (TimeSpan?)null);
             }
         }

@@ -82,7 +82,7 @@ namespace RENNONEX.Core.Widgets
         }
 
         /// <summary>
-        /// Only the focused widget gets the touch input.
+        /// Only the focused widget's tree gets the touch input: its root widget hands it down to its children.
         /// </summary>
         public void FocusWidget(IWidget widget)
         {
@@ -190,8 +190,11 @@ namespace RENNONEX.Core.Widgets
             gestures.Clear();
             while (TouchPanel.IsGestureAvailable)
                 gestures.Add(TouchPanel.ReadGesture());
-            if (FocusedWidget != null)
-                FocusedWidget.HandleInput(touchState, gestures);
+            IWidget root = FocusedWidget;
+            while (root != null && root.Parent != null)
+                root = root.Parent;
+            if (root != null)
+                root.HandleInput(touchState, gestures);
 
             foreach (IWidget widget in widgets.ToArray())
             {

@@ -571,7 +571,7 @@ namespace Aztec.GameScreens
                     break;
 
                 case GameState.PayTable:
-                    DisableControlsFull();
+                    playerUI.EnableButton(SlotGameBarButton2.Paytable, false);
                     break;
 
                 case GameState.MenuLoading:
