@@ -194,8 +194,8 @@ static class Program
         Anim(AS + "animation_mystery1", 30, 222, 188, Colors[18], "MYSTERY 1\nanim");
         Anim(AS + "animation_mystery2", 30, 222, 188, Colors[19], "MYSTERY 2\nanim");
         Anim("Games/Egypt/Symbols/animation_transform", 6, 222, 188, Colors[1], "TRANSFORM");
-        Anim("Core/Animations/animation_coin", 17, 96, 96, 0xFFC107, "COIN");
-        Anim("Core/Animations/animation_diamond", 24, 96, 96, 0x00E5FF, "GEM");
+        Anim("Core/Animations/animation_coin", 17, 96, 96, 0xFFC107, null);
+        Anim("Core/Animations/animation_diamond", 24, 96, 96, 0x00E5FF, null);
 
         // --- fonts: DejaVu Sans Mono Bold; extra advance where the callers set a negative Spacing ---
         Xnb.Font("Gamebar/fontGamebar", 20, 0);
