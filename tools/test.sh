@@ -9,8 +9,11 @@ fi
 if [ -n "$WITH_WM" ]; then openbox & wm=$!; sleep 1; fi
 log=$(mktemp)
 dotnet build -v q -nologo -clp:ErrorsOnly stubs/Launcher/Launcher.csproj || exit 1
-dotnet test tests/EgyptianDreams.Tests "$@" 2>&1 | tee "$log"
-rc=${PIPESTATUS[0]}
+rc=0
+for tests in tests/EgyptianDreams.Tests tests/EgyptianDreams.JobTests; do
+    dotnet test $tests "$@" 2>&1 | tee -a "$log"
+    [ ${PIPESTATUS[0]} -eq 0 ] || rc=1
+done
 [ -n "$wm" ] && kill $wm
 # One closing line for all test assemblies: "tests: N passed, N failed, N skipped".
 awk -F'[:,]' '/(Passed|Failed)! +- Failed:/ { f += $2; p += $4; s += $6 }

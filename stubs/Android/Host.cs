@@ -16,6 +16,7 @@ namespace Stubs
     {
         const int BackButton = 4; // SDL_CONTROLLER_BUTTON_BACK
         static IntPtr sdl, joystick;
+        static Game joystickGame;
         static int joystickIndex = -1;
         static Activity activity;
         static bool focused, mouseDown, backDown;
@@ -48,9 +49,11 @@ namespace Stubs
 
         static IntPtr Sdl(string name) { return NativeLibrary.GetExport(sdl, name); }
 
+        static Game Current { get { return (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); } }
+
         static void SetBack(bool pressed)
         {
-            if (joystick == IntPtr.Zero) AttachController();
+            if (joystick == IntPtr.Zero || joystickGame != Current) AttachController(); // a new game restarted SDL
             ((delegate* unmanaged<IntPtr, int, byte, int>)Sdl("SDL_JoystickSetVirtualButton"))(joystick, BackButton, (byte)(pressed ? 1 : 0));
         }
 
@@ -59,6 +62,7 @@ namespace Stubs
         {
             joystickIndex = ((delegate* unmanaged<int, int, int, int, int>)Sdl("SDL_JoystickAttachVirtual"))(1, 6, 15, 0); // SDL_JOYSTICK_TYPE_GAMECONTROLLER
             joystick = ((delegate* unmanaged<int, IntPtr>)Sdl("SDL_JoystickOpen"))(joystickIndex);
+            joystickGame = Current;
         }
 
         // The back key as MonoGame Android reports it: Back reads pressed for one Update (released at once after it).
@@ -67,8 +71,7 @@ namespace Stubs
             SetBack(true);
             backDown = true;
             if (backRelease != null) return;
-            var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            game.Components.Add(backRelease = new BackRelease(game));
+            Current.Components.Add(backRelease = new BackRelease(Current));
         }
 
         sealed class BackRelease : GameComponent
@@ -86,7 +89,7 @@ namespace Stubs
             var position = new Vector2(*(int*)(e + 20), *(int*)(e + 24));
             if (type == 0x200) // SDL_WINDOWEVENT
             {
-                if (joystick == IntPtr.Zero) AttachController();
+                if (joystick == IntPtr.Zero || joystickGame != Current) AttachController(); // a new game restarted SDL
                 if (e[12] == 12 && !focused) { focused = true; if (activity != null) activity.PerformResume(); }
                 else if (e[12] == 13 && focused) { focused = false; if (activity != null) activity.PerformPause(); }
             }

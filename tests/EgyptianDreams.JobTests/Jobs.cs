@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Aztec.Logic;
+using Aztec.Reels;
+using Microsoft.Xna.Framework.Media;
+using RENNONEX.Core.Logic;
+using RENNONEX.Core.UI2;
+using RENNONEX.UI;
+using Xunit;
+using static Aztec.Logic.SlotSymbol;
+
+namespace EgyptianDreams.JobTests
+{
+    // The jobs of shared/jobs.md, one test each, played with taps and the back key on the game the host starts.
+    [Collection("Jobs")]
+    public class Jobs
+    {
+        // Main reels 0..2 Ten, then no match: every main line pays three Tens; the mini reels pay nothing.
+        static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
+
+        [Fact]
+        public void Job01_StartLoadsThenShowsTheGameWithTheSavedAccount()
+        {
+            JobGame.Save(3000, 100);
+            using (var game = new JobGame(untilLoaded: false))
+            {
+                game.Frame();
+                Assert.NotNull(JobGame.Get(game.Game, "loadingScreen"));
+                Assert.False(game.Screen.Visible);
+                game.Until(() => MediaPlayer.State == MediaState.Playing, 5);                    // the intro song
+                game.Until(() => JobGame.Get(game.Game, "loadingScreen") == null && game.Screen.Visible, 20);
+
+                Assert.Equal(3000, game.Bar.Punktespeicher);
+                Assert.Equal(100, game.Bar.Einsatz);
+                Assert.Equal("Game Over - Start new game", game.Bar.StatusText);
+                Assert.Contains("reelstop9", SoundNames(game));                                   // the sounds
+                Assert.Contains(PlayerAccount.Instance.UserID, File.ReadAllText(JobGame.ServerData));  // logged in
+            }
+        }
+
+        static IEnumerable<string> SoundNames(JobGame game)
+        {
+            return ((System.Collections.IDictionary)JobGame.Get(game.Manager.SoundManager, "sounds")).Keys.Cast<string>();
+        }
+
+        [Fact]
+        public void Job02_StartTakesTheBetAndSpinsTheReelsWhichStopOneAfterAnother()
+        {
+            JobGame.Save(1000, 50);
+            using (var game = new JobGame())
+            {
+                List<SlotLine> reels = game.Slotmachine.SlotLines;
+                game.Tap(SlotGameBarButton2.Start);
+                Assert.Equal(950, game.Player.Logic.PunkteKonto);
+                Assert.Equal("GOOD LUCK!", game.Bar.StatusText);
+                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Spinning, 2);
+                Assert.True(reels.All(r => !r.Stopped));
+                game.Until(() => reels[0].Stopped, 5);
+                Assert.False(reels[4].Stopped);                                        // one after another
+                game.Tap(SlotGameBarButton2.StartSkip);                                // Start again: all stop at once
+                game.Until(() => reels.All(r => r.Stopped), 1);
+                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Ready || game.State == "Choose", 30);
+            }
+        }
+
+        [Fact]
+        public void Job03_WinsAreShownLineByLineAndABigWinAlertsAndIsCollected()
+        {
+            JobGame.Save(5000, 50);
+            using (var game = new JobGame())
+            {
+                game.Strips(Coins, Coins, Coins, Coins, Coins);
+                var lines = new List<string>();
+                string status = null;
+                game.Slotmachine.OnWin += (s, e) => status = game.Bar.StatusText;
+                game.Slotmachine.OnLineWin += (s, e) => lines.Add(((SpriteFontText)JobGame.Get(game.Bar, "textLineWin")).Text);
+                game.Tap(SlotGameBarButton2.Start);
+                game.Until(() => game.Slotmachine.PayLines.WinAlert && game.Slotmachine.Fireworks.Visible && game.Slotmachine.Coins.Visible, 30);
+                int win = game.Slotmachine.PayLines.CalcTotalWin();
+                Assert.True(win >= 100 * (int)(OddsTable.GetMultiplier(Coins, 5) * 50));
+                Assert.Equal("WINNER!", status);
+                game.Until(() => lines.Distinct().Count() >= 2, 20);                    // lines one by one
+                Assert.Matches(@"^Line \d+ pays = 300$", lines[0]);
+                game.Until(() => game.Player.Logic.PunkteKonto == 5000 - 50 + win, 30); // above 12000: collected by itself
+            }
+        }
+
+        [Fact]
+        public void Job04_CollectBooksTheWinIntoTheCredits()
+        {
+            JobGame.Save(1000, 50);
+            using (var game = new JobGame())
+            {
+                game.Strips(ThreeTens);
+                game.Tap(SlotGameBarButton2.Start);
+                game.Until(() => game.State == "Choose", 30);
+                int win = game.Slotmachine.PayLines.CalcTotalWin();
+                Assert.True(win > 0);
+                Assert.Equal("Game Over - Gamble or take win", game.Bar.StatusText);
+                game.Tap(SlotGameBarButton2.Collect);
+                game.Until(() => game.Player.CollectingDone && game.State == "Normal", 5);
+                Assert.Equal(1000 - 50 + win, game.Player.Logic.PunkteKonto);
+                game.Until(() => game.Bar.Punktespeicher == 1000 - 50 + win, 5);      // counted up on the bar
+            }
+        }
+    }
+}
