@@ -59,6 +59,8 @@ namespace EgyptianDreams.JobTests
                 Host.Install();
                 typeof(GameActivity).GetField("_serviceConnection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Activity, StoreManager.Initialize(Activity));
                 AdMobInterstitial.Initialize(Activity, "job-tests");
+                foreach (string f in new[] { "active", "counter" })                  // a new process: no ad pending from the last game
+                    typeof(AdMobInterstitial).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f == "active" ? false : 0);
                 Microsoft.Xna.Framework.Game.Activity = Activity;
                 Game = new SlotmachineGame();
             });
@@ -138,11 +140,12 @@ namespace EgyptianDreams.JobTests
             Tap(new Vector2(b.Bounds.Center.X, b.Bounds.Center.Y));
         }
 
+        // The back key, pressed for one Update as on Android (a frame may run several Updates to catch up).
         public void Back()
         {
-            GameThread.Run(() => Host.Back(true));
-            Frame();
-            GameThread.Run(() => Host.Back(false));
+            EventHandler release = null;
+            release = (s, e) => { Manager.AfterUpdate -= release; Host.Back(false); };
+            GameThread.Run(() => { Host.Back(true); Manager.AfterUpdate += release; });
             Frame();
         }
 

@@ -118,15 +118,12 @@ namespace RENNONEX.Core.Widgets
         }
 
         /// <summary>
-        /// Hands the input on to the visible registered children.
+        /// Hands the input on to the registered children visible when it came (not to one a sibling shows for it).
         /// </summary>
         public virtual void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
-            foreach (IWidget child in childWidgets.ToArray())
-            {
-                if (child.Visible)
-                    child.HandleInput(touchState, gestures);
-            }
+            foreach (IWidget child in childWidgets.FindAll(c => c.Visible))
+                child.HandleInput(touchState, gestures);
         }
 
         public void RegisterChild(IWidget widget)
