@@ -48,7 +48,15 @@ namespace EgyptianDreams.JobTests
         public JobGame(bool online = true, bool untilLoaded = true)
         {
             if (online && server == null)
-                (server = new CasinoServer.Server(CasinoClient.ServerFromSettings(), ServerData)).Start();
+            {
+                // the server on a free port of this machine (tests may run beside a game started by hand)
+                var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                port.Start();
+                string url = "http://localhost:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/";
+                port.Stop();
+                (server = new CasinoServer.Server(url, ServerData)).Start();
+                PlayerAccount.Instance.Client = new CasinoClient(url);
+            }
             if (!online && server != null)
             {
                 server.Stop();
