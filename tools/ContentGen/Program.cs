@@ -21,8 +21,8 @@ static class Program
 
     static int Light(int rgb) => ((rgb & 0xFEFEFE) >> 1) + 0x808080;
 
-    static Img Symbol(int i) =>
-        Img.Panel(222, 188, Colors[i], Names[i], 40).Text(i.ToString(), 20, 22, 18, Img.Ink(Img.C(Colors[i])));
+    static Img Symbol(int i) => i == 15 ? Img.Panel(222, 188, Colors[i], null) // Bk: the empty slot behind an animated symbol
+        : Img.Panel(222, 188, Colors[i], Names[i], 40).Text(i.ToString(), 20, 22, 18, Img.Ink(Img.C(Colors[i])));
 
     static Img Stack(params Img[] parts)
     {
