@@ -34,7 +34,6 @@ namespace EgyptianDreams.JobTests
 
         static MainMenuDialog Menu(JobGame game) { return (MainMenuDialog)JobGame.Get(game.Screen, "menuDialog"); }
         static MainMenuButton Button(JobGame game, string name) { return (MainMenuButton)JobGame.Get(Menu(game), name); }
-        static string[] Text(JobGame game, string name) { return ((SimpleText)JobGame.Get(Menu(game), name)).Lines; }
 
         // A tap on a menu button where it is drawn.
         static void TapMenu(JobGame game, string name)
@@ -135,7 +134,7 @@ namespace EgyptianDreams.JobTests
                 Assert.False(game.Bar.ButtonIsEnabled(SlotGameBarButton2.Start));
                 game.Back();
                 UntilMenu(game);
-                Assert.Equal(new[] { "FREE VERSION", "An Internet connection", "is required!" }, Text(game, "textExpired"));
+                Assert.Equal(new[] { "FREE VERSION", "An Internet connection", "is required!" }, ((SimpleText)JobGame.Get(Menu(game), "textExpired")).Lines);
                 Assert.Equal("PURCHASE", Button(game, "btnFullversion").Caption);
                 Assert.True(Button(game, "btnFullversion").Visible && Button(game, "btnFullversion").Enabled);
             }
@@ -190,7 +189,8 @@ namespace EgyptianDreams.JobTests
                 Func<bool> started = () => (bool)JobGame.Get(game.Screen, "gameStarted");
                 Action backToMenu = () => { game.Back(); UntilMenu(game); };
                 Action closeMenu = () => { game.Back(); game.Until(() => game.State == "Normal" && !Menu(game).Visible, 5); };
-                game.Strips(ThreeTens);
+                Action spinToChoose = () => { game.Until(() => game.Player.CollectingDone, 10); game.Tap(SlotGameBarButton2.Start); game.Until(() => game.State == "Choose", 30); };
+                game.Strips(NoWin);
                 game.Tap(SlotGameBarButton2.Paytable);
                 game.Until(() => game.State == "PayTable" && !((IWidget)JobGame.Get(game.Screen, "payTableScreen")).InTransition, 10);
                 game.Back();                                                            // closes the paytable
@@ -202,16 +202,13 @@ namespace EgyptianDreams.JobTests
                 backToMenu();                                                           // stops autoplay
                 Assert.False((bool)JobGame.Get(game.Screen, "autoStart"));
                 closeMenu();
-                game.Until(() => game.Player.CollectingDone, 10);
-                int credits = game.Player.Logic.PunkteKonto;
-                game.Tap(SlotGameBarButton2.Start);
-                game.Until(() => game.State == "Choose", 30);
-                int win = game.Slotmachine.PayLines.CalcTotalWin();
+                game.Strips(ThreeTens);
+                spinToChoose();
+                int credits = game.Player.Logic.PunkteKonto + game.Slotmachine.PayLines.CalcTotalWin();
                 backToMenu();                                                           // collects
-                game.Until(() => game.Player.Logic.PunkteKonto == credits - 50 + win, 10);
+                game.Until(() => game.Player.Logic.PunkteKonto == credits, 10);
                 closeMenu();
-                game.Tap(SlotGameBarButton2.Start);
-                game.Until(() => game.State == "Choose", 30);
+                spinToChoose();
                 game.Tap(SlotGameBarButton2.Gamble);
                 game.Until(() => game.State == "GambleCards", 10);
                 backToMenu();                                                           // leaves the ladder
