@@ -118,11 +118,11 @@ namespace RENNONEX.Core.Widgets
         }
 
         /// <summary>
-        /// Hands the input on to the visible registered children.
+        /// Hands the input on to the registered children visible when it came (one a sibling's click shows gets no share of the tap).
         /// </summary>
         public virtual void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
-            foreach (IWidget child in childWidgets.ToArray())
+            foreach (IWidget child in childWidgets.FindAll(c => c.Visible))
             {
                 if (child.Visible)
                     child.HandleInput(touchState, gestures);
