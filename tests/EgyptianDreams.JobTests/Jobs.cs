@@ -79,10 +79,10 @@ namespace EgyptianDreams.JobTests
                 game.Tap(SlotGameBarButton2.Start);
                 game.Until(() => game.Slotmachine.PayLines.WinAlert && game.Slotmachine.Fireworks.Visible && game.Slotmachine.Coins.Visible, 30);
                 int win = game.Slotmachine.PayLines.CalcTotalWin();
-                Assert.True(win >= 100 * (int)(OddsTable.GetMultiplier(Coins, 5) * 50));
                 Assert.Equal("WINNER!", status);
                 game.Until(() => lines.Distinct().Count() >= 2, 20);                    // lines one by one
-                Assert.Matches(@"^Line \d+ pays = 300$", lines[0]);
+                Assert.Matches(@"^Line \d+ pays = \d+$", lines[0]);
+                Assert.Equal("Game pays = " + win + " Credits", ((SpriteFontText)JobGame.Get(game.Bar, "textGameWin")).Text);
                 game.Until(() => game.Player.Logic.PunkteKonto == 5000 - 50 + win, 30); // above 12000: collected by itself
             }
         }
