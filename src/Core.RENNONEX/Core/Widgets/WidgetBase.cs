@@ -118,12 +118,15 @@ namespace RENNONEX.Core.Widgets
         }
 
         /// <summary>
-        /// Hands the input on to the registered children visible when it came (not to one a sibling shows for it).
+        /// Hands the input on to the registered children visible when it came (one a sibling's click shows gets no share of the tap).
         /// </summary>
         public virtual void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
             foreach (IWidget child in childWidgets.FindAll(c => c.Visible))
-                child.HandleInput(touchState, gestures);
+            {
+                if (child.Visible)
+                    child.HandleInput(touchState, gestures);
+            }
         }
 
         public void RegisterChild(IWidget widget)
