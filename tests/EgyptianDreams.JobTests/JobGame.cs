@@ -15,6 +15,7 @@ using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.Net;
 using RENNONEX.Core.Store;
+using RENNONEX.Core.Widgets;
 using RENNONEX.Objects;
 using RENNONEX.UI;
 using Stubs;
@@ -144,8 +145,16 @@ namespace EgyptianDreams.JobTests
         // A tap on a game bar button where it is drawn.
         public void Tap(SlotGameBarButton2 button)
         {
-            UISlotGameBarButton2 b = ((UISlotGameBarButton2[])Get(Bar, "buttons"))[(int)button];
-            Tap(new Vector2(b.Bounds.Center.X, b.Bounds.Center.Y));
+            TapOn(((UISlotGameBarButton2[])Get(Bar, "buttons"))[(int)button]);
+        }
+
+        // A tap on the middle of a widget where it is drawn: its Bounds, else its Position and size.
+        public void TapOn(object widget)
+        {
+            PropertyInfo bounds = widget.GetType().GetProperty("Bounds");
+            Widget2 w = widget as Widget2;
+            Rectangle r = bounds != null ? (Rectangle)bounds.GetValue(widget) : new Rectangle((int)w.Position.X, (int)w.Position.Y, w.Width, w.Height);
+            Tap(r.Center.ToVector2());
         }
 
         // The back key, pressed for one Update as on Android (a frame may run several Updates to catch up).

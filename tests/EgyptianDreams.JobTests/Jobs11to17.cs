@@ -38,9 +38,7 @@ namespace EgyptianDreams.JobTests
         // A tap on a menu button where it is drawn.
         static void TapMenu(JobGame game, string name)
         {
-            var w = (Widget2)JobGame.Get(Menu(game), name);
-            Rectangle r = w is MainMenuButton b ? b.Bounds : new Rectangle((int)w.Position.X, (int)w.Position.Y, w.Width, w.Height);
-            game.Tap(r.Center.ToVector2());
+            game.TapOn(JobGame.Get(Menu(game), name));
         }
 
         static void UntilMenu(JobGame game) { game.Until(() => game.State == "Menu" && !Menu(game).InAnimation, 10); }
@@ -67,7 +65,7 @@ namespace EgyptianDreams.JobTests
             using (var game = new JobGame())
             {
                 game.Tap(SlotGameBarButton2.BetInc);
-                game.Tap(((MenuButton)JobGame.Get(game.Screen, "btnSettings")).Bounds.Center.ToVector2());
+                game.TapOn(JobGame.Get(game.Screen, "btnSettings"));
                 UntilMenu(game);
                 Assert.False(Button(game, "btnNewGame").Visible);                      // full version only
                 TapMenu(game, "btnSound");

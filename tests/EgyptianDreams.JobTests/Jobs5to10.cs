@@ -20,13 +20,6 @@ namespace EgyptianDreams.JobTests
         static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
         static readonly SlotSymbol[] NoWin = { Ace, King, Ace, King, Ace, Queen, Jack, Queen, Jack, Queen };
 
-        // A tap on the middle of a widget's Bounds (the ladder's and the paytable's own buttons).
-        static void TapOn(JobGame game, object button)
-        {
-            var r = (Rectangle)button.GetType().GetProperty("Bounds").GetValue(button);
-            game.Tap(new Vector2(r.Center.X, r.Center.Y));
-        }
-
         static T Field<T>(object o, string field) { return (T)JobGame.Get(o, field); }
 
         [Fact]
@@ -45,7 +38,7 @@ namespace EgyptianDreams.JobTests
                 game.Tap(SlotGameBarButton2.Gamble);
                 game.Until(() => game.State == "GambleCards" && !ladder.InTransition, 5);
                 Assert.Equal(win, ladder.Punkte);
-                TapOn(game, JobGame.Get(ladder, "btnGamble"));
+                game.TapOn(JobGame.Get(ladder, "btnGamble"));
                 game.Until(() => ladder.Punkte != win, 5);
                 if (ladder.GameOver)
                 {
@@ -56,7 +49,7 @@ namespace EgyptianDreams.JobTests
                     return;
                 }
                 Assert.Equal(2 * win, ladder.Punkte);                                        // won: doubled
-                TapOn(game, JobGame.Get(ladder, "btnCollect"));
+                game.TapOn(JobGame.Get(ladder, "btnCollect"));
                 game.Until(() => game.State == "Normal" && game.Player.CollectingDone, 5);
                 Assert.Equal(1000 - 50 + 2 * win, game.Player.Logic.PunkteKonto);
             }
@@ -135,9 +128,9 @@ namespace EgyptianDreams.JobTests
                 figures(100);
                 game.Tap(SlotGameBarButton2.BetInc);
                 figures(150);
-                TapOn(game, JobGame.Get(table, "btnNext"));
+                game.TapOn(JobGame.Get(table, "btnNext"));
                 game.Until(() => Field<int>(table, "pageIndex") == 1, 5);
-                TapOn(game, JobGame.Get(table, "btnRTG"));
+                game.TapOn(JobGame.Get(table, "btnRTG"));
                 game.Until(() => game.State == "Normal" && !((WidgetBase)table).Visible, 5);
             }
         }
