@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using RENNONEX.Core.Interfaces;
+using RENNONEX.Core.Logic;
 using RENNONEX.Core.Sound;
 using RENNONEX.Core.Timer;
 
@@ -53,7 +54,7 @@ namespace RENNONEX.Core.Widgets
         public IBlinkState BlinkState { get { return blinkState; } }
         public Rectangle ScreenRect { get { return new Rectangle(0, 0, 1920, 1080); } }
         public IWidget FocusedWidget { get; private set; }
-        public bool IsTrial { get; set; }
+        public bool IsTrial { get { return PlayerAccount.Instance.Trial; } }
         public bool TrailLimitFlag { get; set; }
         public bool IsLowMemoryDevice { get { return false; } }
         public bool InGameLoading { get; set; }
