@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text.Json;
 using System.Runtime.CompilerServices;
 using System.Linq;
 using Aztec;
@@ -97,6 +99,21 @@ namespace EgyptianDreams.JobTests
             for (int i = 0; i < reels.Length; i++)
                 strips[i] = Enumerable.Repeat(reels[i], 40).ToArray();
         }
+        // The base game's reel strips without their scatters: a random spin that cannot start the free games.
+        public void NoScatters()
+        {
+            var strips = (SlotSymbol[][])Get(Slotmachine.PARSheet, "strips");
+            for (int i = 0; i < strips.Length; i++)
+                strips[i] = strips[i].Where(s => s != SlotSymbol.Scatter1 && s != SlotSymbol.Scatter2).ToArray();
+        }
+
+        // The casino server's record of the player (null: unknown there).
+        public static Dictionary<string, string> ServerUser()
+        {
+            var users = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(ServerData));
+            return users.GetValueOrDefault(PlayerAccount.Instance.UserID);
+        }
+
         public SlotGameBar2 Bar { get { return (SlotGameBar2)Get(Screen, "playerUI"); } }
         public string State { get { return Get(Screen, "gameState").ToString(); } }
 

@@ -23,6 +23,7 @@ namespace EgyptianDreams.JobTests
         [Fact]
         public void Job01_StartLoadsThenShowsTheGameWithTheSavedAccount()
         {
+            typeof(PlayerAccount).GetProperty("UserID").SetValue(PlayerAccount.Instance, Guid.NewGuid().ToString("N"));
             JobGame.Save(3000, 100);
             using (var game = new JobGame(untilLoaded: false))
             {
@@ -36,7 +37,7 @@ namespace EgyptianDreams.JobTests
                 Assert.Equal(100, game.Bar.Einsatz);
                 Assert.Equal("Game Over - Start new game", game.Bar.StatusText);
                 Assert.Contains("reelstop9", SoundNames(game));                                   // the sounds
-                Assert.Contains(PlayerAccount.Instance.UserID, File.ReadAllText(JobGame.ServerData));  // logged in
+                Assert.Equal(Environment.UserName, JobGame.ServerUser()["userName"]);           // this player logged in
             }
         }
 
@@ -51,6 +52,7 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
             {
+                game.NoScatters();                                                     // random stops, no free games
                 List<SlotLine> reels = game.Slotmachine.SlotLines;
                 game.Tap(SlotGameBarButton2.Start);
                 Assert.Equal(950, game.Player.Logic.PunkteKonto);

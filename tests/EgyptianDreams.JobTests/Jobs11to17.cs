@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Text.Json;
 using Aztec;
 using Aztec.Core.Objects;
 using Aztec.Core.Particles;
@@ -51,12 +49,6 @@ namespace EgyptianDreams.JobTests
         }
 
         static int Ads() { return JobGame.Console.ToString().Split("Interstitial ad shown").Length - 1; }
-
-        static Dictionary<string, string> ServerUser()
-        {
-            var users = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(JobGame.ServerData));
-            return users.GetValueOrDefault(PlayerAccount.Instance.UserID);
-        }
 
         [Fact]
         public void Job11_TheMenuSwitchesSoundAndMusicOpensFacebookClosesAndExitsSaving()
@@ -165,16 +157,15 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(1500, 50);
             using (var game = new JobGame())
             {
-                Assert.NotNull(ServerUser());                                           // the login created the user
-                Deactivate(game);
-                Assert.Equal("1500", ServerUser()["credits"]);
+                Deactivate(game);                                                       // to the user the start's login made
+                Assert.Equal("1500", JobGame.ServerUser()["credits"]);
                 game.Strips(NoWin);
                 game.Tap(SlotGameBarButton2.Start);
                 game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Ready && game.Bar.ButtonIsEnabled(SlotGameBarButton2.Start), 30);
                 game.Back();
                 UntilMenu(game);
                 TapMenu(game, "btnBack");
-                Assert.Equal("1450", ServerUser()["credits"]);
+                Assert.Equal("1450", JobGame.ServerUser()["credits"]);
             }
         }
 
@@ -195,10 +186,16 @@ namespace EgyptianDreams.JobTests
                 game.Until(() => game.State == "Normal", 5);
                 Assert.False(Menu(game).Visible);
                 game.Tap(SlotGameBarButton2.Autostart);
-                game.Until(() => started(), 5);
-                game.Until(() => !started(), 30);
-                backToMenu();                                                           // stops autoplay
+                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Spinning, 5);
+                game.Back();                                                            // during a spin: stops autoplay,
                 Assert.False((bool)JobGame.Get(game.Screen, "autoStart"));
+                game.Until(() => !started() && game.State == "Normal", 30);             // the spin ends and is booked,
+                Assert.Equal(5000 - 50, game.Player.Logic.PunkteKonto);
+                Assert.False(Menu(game).Visible);                                       // no menu over it (as its button)
+                game.Tap(SlotGameBarButton2.Start);                                     // and the game plays on
+                Assert.True(started());
+                game.Until(() => !started(), 30);
+                backToMenu();
                 closeMenu();
                 game.Strips(ThreeTens);
                 spinToChoose();
@@ -209,8 +206,10 @@ namespace EgyptianDreams.JobTests
                 spinToChoose();
                 game.Tap(SlotGameBarButton2.Gamble);
                 game.Until(() => game.State == "GambleCards", 10);
-                backToMenu();                                                           // leaves the ladder
+                credits = game.Player.Logic.PunkteKonto + ((Ladder)JobGame.Get(game.Screen, "ladder")).Punkte;
+                backToMenu();                                                           // leaves the ladder, collecting
                 game.Until(() => game.Player.CollectingDone && game.Player.Logic.PunkteGewinn == 0, 10);
+                Assert.Equal(credits, game.Player.Logic.PunkteKonto);
                 Assert.False(((Ladder)JobGame.Get(game.Screen, "ladder")).Visible);
                 closeMenu();
                 var server = typeof(JobGame).GetField("server", BindingFlags.NonPublic | BindingFlags.Static);

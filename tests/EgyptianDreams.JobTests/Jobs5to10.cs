@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Aztec.Core.Objects;
 using Aztec.GameScreens;
 using Aztec.Logic;
@@ -29,29 +30,38 @@ namespace EgyptianDreams.JobTests
             using (var game = new JobGame())
             {
                 game.Strips(ThreeTens);
-                game.Tap(SlotGameBarButton2.Start);
-                game.Until(() => game.Slotmachine.CanStop, 30);
-                game.Tap(SlotGameBarButton2.StartSkip);                                       // skips the win lines
-                game.Until(() => game.State == "Choose", 30);
-                int win = game.Slotmachine.PayLines.CalcTotalWin();
                 var ladder = Field<Ladder>(game.Screen, "ladder");
-                game.Tap(SlotGameBarButton2.Gamble);
-                game.Until(() => game.State == "GambleCards" && !ladder.InTransition, 5);
-                Assert.Equal(win, ladder.Punkte);
-                game.TapOn(JobGame.Get(ladder, "btnGamble"));
-                game.Until(() => ladder.Punkte != win, 5);
-                if (ladder.GameOver)
+                int switches = 0;                       // the ladder's random count of light switches: odd stops up, even on 0
+                ladder.OnClickGamble += (s, e) => typeof(Ladder).GetField("switches", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ladder, switches);
+                foreach (bool wins in new[] { true, false })
                 {
-                    Assert.Equal(0, ladder.Punkte);                                          // lost: 0, back to normal
+                    game.Until(() => game.Player.CollectingDone, 10);
+                    int credits = game.Player.Logic.PunkteKonto - 50;
+                    game.Tap(SlotGameBarButton2.Start);
+                    game.Until(() => game.Slotmachine.CanStop, 30);
+                    game.Tap(SlotGameBarButton2.StartSkip);                                   // skips the win lines
+                    game.Until(() => game.State == "Choose", 30);
+                    int win = game.Slotmachine.PayLines.CalcTotalWin();
+                    game.Tap(SlotGameBarButton2.Gamble);
+                    game.Until(() => game.State == "GambleCards" && !ladder.InTransition, 5);
+                    Assert.Equal(win, ladder.Punkte);
+                    switches = wins ? 13 : 12;
+                    game.TapOn(JobGame.Get(ladder, "btnGamble"));
+                    game.Until(() => ladder.Punkte != win, 5);
+                    if (wins)
+                    {
+                        Assert.Equal(2 * win, ladder.Punkte);                                // won: doubled
+                        game.TapOn(JobGame.Get(ladder, "btnCollect"));
+                        game.Until(() => game.State == "Normal" && game.Player.CollectingDone, 5);
+                        Assert.Equal(credits + 2 * win, game.Player.Logic.PunkteKonto);
+                        continue;
+                    }
+                    Assert.True(ladder.GameOver);                                            // lost: 0, back to normal
+                    Assert.Equal(0, ladder.Punkte);
                     game.Until(() => game.State == "Normal" && !ladder.Visible, 5);
-                    Assert.Equal(1000 - 50, game.Player.Logic.PunkteKonto);
+                    Assert.Equal(credits, game.Player.Logic.PunkteKonto);
                     Assert.Equal(0, game.Player.Logic.PunkteGewinn);
-                    return;
                 }
-                Assert.Equal(2 * win, ladder.Punkte);                                        // won: doubled
-                game.TapOn(JobGame.Get(ladder, "btnCollect"));
-                game.Until(() => game.State == "Normal" && game.Player.CollectingDone, 5);
-                Assert.Equal(1000 - 50 + 2 * win, game.Player.Logic.PunkteKonto);
             }
         }
 
@@ -81,7 +91,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job07_AutoplaySpinsUntilStopOrOutOfCredits()
+        public void Job07_AutoplaySpinsCollectsAndStopsOnStopOrOutOfCredits()
         {
             JobGame.Save(250, 50);
             using (var game = new JobGame())
@@ -99,9 +109,11 @@ namespace EgyptianDreams.JobTests
                 int stopped = spins;
                 game.Wait(1.5);
                 Assert.Equal(stopped, spins);
+                game.Strips(ThreeTens);                                                      // one win, then none
+                game.Slotmachine.OnFinished += (s, e) => game.Strips(NoWin);
                 game.Tap(SlotGameBarButton2.Autostart);
                 game.Until(() => !Field<bool>(game.Screen, "autoStart"), 60);                 // out of credits
-                Assert.True(spins > stopped);
+                Assert.True(wins > 0);
                 int running = game.Slotmachine.SlotState == SlotMachineState.Ready ? 0 : 1;    // the spin that took the last bet
                 Assert.Equal(250 - 50 * (spins + running) + wins, game.Player.Logic.PunkteKonto); // the bet each spin, wins collected
                 Assert.True(game.Player.Logic.PunkteKonto < 50);

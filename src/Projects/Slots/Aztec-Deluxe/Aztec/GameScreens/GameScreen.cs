@@ -312,7 +312,7 @@ namespace Aztec.GameScreens
                         ExitGame();
                     }
                 }
-                else
+                else if (!gameStarted)
                 {
                     ShowMenu();
                 }
