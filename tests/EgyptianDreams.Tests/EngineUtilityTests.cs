@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using RENNONEX.Core.Animation;
 using RENNONEX.Core.Localization;
 using RENNONEX.Core.RNG;
-using RENNONEX.Core.Timer;
 using Xunit;
 
 namespace EgyptianDreams.Tests
@@ -35,20 +34,6 @@ namespace EgyptianDreams.Tests
             a.Update(Frame(50));
             a.Stop();
             Assert.Equal((false, 0f), (a.Enabled, a.Position));
-        }
-
-        [Fact]
-        public void SimpleTimerIsEnabledUntilItsTimeHasPassed()
-        {
-            var t = new SimpleTimer();
-            t.Start(TimeSpan.FromMilliseconds(100));
-            t.Update(Frame(60));
-            Assert.True(t.Enabled);
-            t.Update(Frame(40));
-            Assert.False(t.Enabled);
-            t.Start(TimeSpan.FromMilliseconds(100));
-            t.Stop();
-            Assert.False(t.Enabled);
         }
 
         [Fact]

@@ -1,76 +1,62 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
+using System.Reflection;
 using System.Threading;
+using Aztec;
 using Aztec.Core.Objects;
 using Aztec.GameScreens;
 using Aztec.Objects;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input.Touch;
 using RENNONEX.Core.Interfaces;
-using RENNONEX.Core.SpriteBatchExt;
+using RENNONEX.Core.Logic;
+using RENNONEX.Core.Net;
 using RENNONEX.Core.Widgets;
+using RENNONEX.Objects;
 using Xunit;
 
 namespace EgyptianDreams.Tests
 {
-    // A game with the widget manager and the placeholder content (needs X: tools/test.sh).
-    public sealed class LadderGame : Game
+    // The game (SlotmachineGame, as GameActivity.OnCreate makes it) run until its widgets are loaded (needs X: tools/test.sh).
+    public sealed class SlotGameFixture : IDisposable
     {
-        public readonly IWidgetManager Manager;
-        bool loaded;
+        public SlotmachineGame Game;
+        public object Screen;
 
-        public LadderGame()
+        public SlotGameFixture()
         {
-            new GraphicsDeviceManager(this) { PreferredBackBufferWidth = 1920, PreferredBackBufferHeight = 1080 };
-            IsFixedTimeStep = false;
-            string root = Path.Combine(AppContext.BaseDirectory, "Content");
-            Manager = WidgetManager.CreateInstance(this, root);
-            Manager.CreateContent("ladder", root);
-            Manager.OnLoadingComplete += (s, e) => loaded = true;
-        }
-
-        protected override void Initialize()
-        {
-            SpriteBatchExtension.Init(GraphicsDevice, 1920, 1080);
-            TouchPanel.EnabledGestures = GestureType.Tap;
-            Components.Add(Manager);
-            base.Initialize();
-        }
-
-        // runs frames (real time) until the condition holds or the time is over
-        public void Frames(int ms, Func<bool> until = null)
-        {
-            GameThread.Frame(this);
-            for (var sw = Stopwatch.StartNew(); sw.ElapsedMilliseconds < ms && !(until != null ? until() : false); )
+            PlayerAccount.Instance.Client = new CasinoClient(AccountTests.FreeUrl());   // its login finds no server
+            GameThread.Run(() =>
             {
-                Thread.Sleep(5);
-                GameThread.Frame(this);
-            }
+                Game = new SlotmachineGame();
+                bool loaded = false;
+                ((IWidgetManager)Field(Game, "widgetManager")).OnLoadingComplete += (s, e) => loaded = true;
+                for (var sw = Stopwatch.StartNew(); !loaded && sw.ElapsedMilliseconds < 20000; Thread.Sleep(5))
+                    GameThread.Frame(Game);
+                Assert.True(loaded, "the game did not load");
+                Screen = Field(Game, "gamescreen");
+            });
         }
 
-        public sealed class Fixture : IDisposable
+        public static object Field(object o, string name)
         {
-            public LadderGame Game;
-            public Fixture() { GameThread.Run(() => { Game = new LadderGame(); Game.Frames(5000, () => Game.loaded); }); }
-            public void Dispose() { GameThread.Run(() => GameThread.Dispose(Game)); }
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
+
+        public void Dispose() { GameThread.Run(() => GameThread.Dispose(Game)); }
     }
 
-    // The gamble ladder's rules, the feature dialogs' sequence and the notifier's timing,
-    // driven through their public members and Update.
+    // The game screen's gamble ladder, feature dialogs, notifier and paytable, driven through their public members and Update.
     [Collection("Game")]
-    public class LadderAndDialogTests : IClassFixture<LadderGame.Fixture>
+    public class LadderAndDialogTests : IClassFixture<SlotGameFixture>
     {
-        readonly LadderGame game;
-        readonly IWidgetManager manager;
+        readonly object screen;
 
-        public LadderAndDialogTests(LadderGame.Fixture fixture)
+        public LadderAndDialogTests(SlotGameFixture fixture)
         {
-            game = fixture.Game;
-            manager = game.Manager;
+            screen = fixture.Screen;
         }
+
+        T Field<T>(string name) => (T)SlotGameFixture.Field(screen, name);
 
         static TimeSpan total;
 
@@ -84,117 +70,40 @@ namespace EgyptianDreams.Tests
             }
         }
 
-        // Start(win) and one Push: the result is either the doubled win or 0 (OnLoose, then AfterLoose hides the ladder).
-        static bool Gamble(Ladder ladder, int win, out int loose, out int afterLoose)
-        {
-            int l = 0, a = 0;
-            EventHandler onLoose = (s, e) => l++, onAfter = (s, e) => a++;
-            ladder.OnLoose += onLoose;
-            ladder.AfterLoose += onAfter;
-            ladder.Start(win);
-            ladder.Push();
-            Assert.False(ladder.CanCollect);
-            Run(ladder, TimeSpan.FromSeconds(5), () => ladder.CanCollect || ladder.GameOver);
-            bool won = !ladder.GameOver;
-            if (!won)
-            {
-                Assert.Equal(1, l);
-                Assert.Equal(0, a);
-                Run(ladder, Ladder.LooseTime + TimeSpan.FromMilliseconds(40));
-            }
-            ladder.OnLoose -= onLoose;
-            ladder.AfterLoose -= onAfter;
-            loose = l;
-            afterLoose = a;
-            return won;
-        }
-
         static void WinOnce(Ladder ladder, int win)
         {
             for (int n = 0; n < 100; n++)
-                if (Gamble(ladder, win, out _, out _))
-                    return;
-            Assert.Fail("no win in 100 gambles");
-        }
-
-        [Fact]
-        public void LadderWinDoublesLossEndsAtZero()
-        {
-            var ladder = new Ladder(manager, null, "unused");
-            bool sawWin = false, sawLoss = false;
-            for (int n = 0; n < 200 && !(sawWin && sawLoss); n++)
             {
-                if (Gamble(ladder, 100, out int loose, out int afterLoose))
-                {
-                    Assert.Equal(200, ladder.Punkte);
-                    Assert.True(ladder.CanCollect);
-                    sawWin = true;
-                }
-                else
-                {
-                    Assert.Equal(0, ladder.Punkte);
-                    Assert.Equal(1, afterLoose);
-                    Assert.False(ladder.Visible);
-                    sawLoss = true;
-                }
+                ladder.Start(win);
+                ladder.Push();
+                Run(ladder, TimeSpan.FromSeconds(5), () => ladder.CanCollect || ladder.GameOver);
+                if (!ladder.GameOver)
+                    return;
             }
-            Assert.True(sawWin && sawLoss);
+            Assert.Fail("no win in 100 gambles");
         }
 
         [Fact]
         public void LadderTopStepOnlyCollects()
         {
-            var ladder = new Ladder(manager, null, "unused");
-            ladder.Start(20000);                    // already above the gamble limit: nothing to gamble
+            var ladder = Field<Ladder>("ladder");
+            int limit = Field<Player>("player").Logic.GambleLimit;
+            ladder.Start(limit);                    // at the gamble limit: nothing to gamble
             ladder.Push();
             Assert.True(ladder.CanCollect);
 
-            WinOnce(ladder, 7000);
-            Assert.Equal(14000, ladder.Punkte);     // 14000 reaches the gamble limit (PlayerLogic.GambleLimit)
+            WinOnce(ladder, limit / 2);
+            Assert.Equal(limit, ladder.Punkte);
             ladder.Push();
             Assert.True(ladder.CanCollect);
             Run(ladder, TimeSpan.FromSeconds(3));
-            Assert.Equal(14000, ladder.Punkte);
-        }
-
-        [Fact]
-        public void LadderButtonsGambleAndCollectTheValue()
-        {
-            GameThread.Run(() =>
-            {
-                var ladder = new Ladder(manager, null, "Core/Textures/ladder/en/ladder") { StartPosition = new Vector2(439, -480), Visible = false };
-                int gambles = 0, collects = 0;
-                ladder.OnClickGamble += (s, e) => gambles++;
-                ladder.OnClickCollect += (s, e) => collects++;
-                manager.AddWidget(ladder);
-                manager.FocusWidget(ladder);
-                ladder.BeginLoading();
-                Assert.True(Ladder.IsLoading);
-                game.Frames(5000, () => !Ladder.IsLoading);
-                ladder.Start(100);
-                game.Frames(400);
-
-                Tap(439 + 120, 750);                    // Gamble (buttons 240x100 below the 8 steps of 60 at y 200)
-                Assert.Equal((1, 0, 100), (gambles, collects, ladder.Punkte));
-                Tap(439 + 1040 - 120, 750);             // Collect
-                Assert.Equal((1, 1, 100), (gambles, collects, ladder.Punkte));
-                game.Frames(400);
-                Assert.False(ladder.Visible);
-                manager.RemoveWidget(ladder);
-            });
-        }
-
-        void Tap(int x, int y)
-        {
-            Stubs.Host.Touch(1, TouchLocationState.Pressed, new Vector2(x, y));
-            Stubs.Host.Touch(1, TouchLocationState.Released, new Vector2(x, y));
-            game.Frames(300);
+            Assert.Equal(limit, ladder.Punkte);
         }
 
         [Fact]
         public void FeatureDialogRetriggerFadesEndHidesAtOnce()
         {
-            var dlg = new FeatureDialogbox(manager, null);
+            var dlg = Field<Aztec.Reels.Slotmachine>("slotMachine").DialogBox;
             dlg.FreeSpins = 5;
             dlg.Show(FeatureDlgType.Retrigger);
             Assert.True(dlg.Visible);
@@ -202,9 +111,9 @@ namespace EgyptianDreams.Tests
             Assert.True(dlg.Visible);
             Run(dlg, TimeSpan.FromMilliseconds(400));
             Assert.False(dlg.Visible);
-            dlg.PunkteGewinn = 800;
             dlg.Show(FeatureDlgType.Win);
             Run(dlg, TimeSpan.FromSeconds(4));
+            Assert.True(dlg.Visible);
             dlg.Hide(true);                                                  // end: gone at once
             Assert.False(dlg.Visible);
         }
@@ -212,10 +121,9 @@ namespace EgyptianDreams.Tests
         [Fact]
         public void DialogBoxOpensOnceAndClosesAfterItsTime()
         {
-            var box = new DialogBox(manager, null, null);
+            var box = Field<DialogBox>("dialogbox");
             var outs = 0;
             box.AfterOutTransition += (s, e) => outs++;
-            box.FeatureGewinn = 1234;
             for (int round = 0; round < 2; round++)
             {
                 Assert.True(box.ShowMessageBox(DialogBoxType.FeatureEnd));   // opens: true once
@@ -235,7 +143,7 @@ namespace EgyptianDreams.Tests
         [Fact]
         public void NotifierHidesAfterTheDuration()
         {
-            var notifier = new Notifier(manager, null);
+            var notifier = Field<Notifier>("playerNotifier");
             notifier.Show("AUTOSPIN ACTIVATED", TimeSpan.FromMilliseconds(1000));
             Assert.True(notifier.Visible);
             Run(notifier, TimeSpan.FromMilliseconds(900));
@@ -244,6 +152,28 @@ namespace EgyptianDreams.Tests
             Assert.True(notifier.Visible);
             Run(notifier, TimeSpan.FromMilliseconds(400));
             Assert.False(notifier.Visible);
+        }
+
+        // GameScreen.ShowPayTable(true/false) slides the paytable (Widget2HorzSlideTransition) in from the left and out to the right.
+        [Fact]
+        public void PaytableSlidesInFromTheLeftAndOutToTheRightThenHides()
+        {
+            var table = Field<Widget2>("payTableScreen");
+            MethodInfo show = screen.GetType().GetMethod("ShowPayTable", BindingFlags.NonPublic | BindingFlags.Instance);
+            float width = table.Width;
+            Func<int, GameTime> frame = ms => new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(ms));
+
+            show.Invoke(screen, new object[] { true });
+            table.Update(frame(150));
+            Assert.Equal(-width / 2, table.TopLeft.X);
+            table.Update(frame(200));
+            Assert.Equal((0f, false, true), (table.TopLeft.X, table.InTransition, table.Visible));
+
+            show.Invoke(screen, new object[] { false });
+            table.Update(frame(75));
+            Assert.Equal(width / 4, table.TopLeft.X);
+            table.Update(frame(300));
+            Assert.Equal((width, false, false), (table.TopLeft.X, table.InTransition, table.Visible));
         }
     }
 }

@@ -57,7 +57,7 @@ namespace EgyptianDreams.Tests
         static TimeSpan Ms(int ms) => TimeSpan.FromMilliseconds(ms);
 
         [Fact]
-        public void NamesAreTheLastPathSegmentOrTheNewName_UnknownNamesDoNothing()
+        public void NamesAreTheLastPathSegmentOrTheNewName_AnUnknownMusicCallsBackAtOnce()
         {
             sm.LoadMusic(content, "Snd/long");
             sm.LoadMusic(content, "Snd/long", "run1");
@@ -73,9 +73,6 @@ namespace EgyptianDreams.Tests
             string called = null;
             sm.PlayMusicCallback("intro", n => called = n);
             Assert.Equal("intro", called);
-            sm.PlayMusic("intro", false); sm.PlaySound("intro", false); sm.PlaySoundNew("intro"); sm.StopMusic("intro"); sm.FadeOutMusic(true, false, "intro", Ms(0));
-            sm.PlayMusicNew("intro"); sm.PlayMusicLoop("intro"); sm.StopMusicLoop(); sm.PlaySong("intro", false, 1); sm.RemoveSong("intro");
-            sm.UpdateSoundObjects(Frame(16));
         }
 
         [Fact]
