@@ -73,7 +73,10 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(5000, 50);
             using (var game = new JobGame())
             {
-                game.Strips(Coins, Coins, Coins, Coins, Coins);
+                var strips = (SlotSymbol[][])JobGame.Get(game.Slotmachine.PARSheet, "strips");
+                for (int i = 0; i < 5; i++)                                            // every line pays five Coins or more; a wild
+                    strips[i] = Enumerable.Range(0, 40).Select(n => n % 2 == 0 ? Wild : Coins).ToArray();   // in every two rows: no random mystery
+                game.NoScatters();                                                     // the mini reels start no free games
                 var lines = new List<string>();
                 string status = null;
                 game.Slotmachine.OnWin += (s, e) => status = game.Bar.StatusText;

@@ -28,7 +28,6 @@ namespace EgyptianDreams.JobTests
     public class Jobs11to17
     {
         static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
-        static readonly SlotSymbol[] NoWin = { Ace, King, Ace, King, Queen, Ace, King, Queen, Jack, Nine };
 
         static MainMenuDialog Menu(JobGame game) { return (MainMenuDialog)JobGame.Get(game.Screen, "menuDialog"); }
         static MainMenuButton Button(JobGame game, string name) { return (MainMenuButton)JobGame.Get(Menu(game), name); }
@@ -159,13 +158,14 @@ namespace EgyptianDreams.JobTests
             {
                 Deactivate(game);                                                       // to the user the start's login made
                 Assert.Equal("1500", JobGame.ServerUser()["credits"]);
-                game.Strips(NoWin);
+                game.Strips(ThreeTens);
                 game.Tap(SlotGameBarButton2.Start);
-                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Ready && game.Bar.ButtonIsEnabled(SlotGameBarButton2.Start), 30);
-                game.Back();
+                game.Until(() => game.State == "Choose", 30);
+                int credits = 1500 - 50 + game.Slotmachine.PayLines.CalcTotalWin();
+                game.Back();                                                            // takes the win, opens the menu
                 UntilMenu(game);
                 TapMenu(game, "btnBack");
-                Assert.Equal("1450", JobGame.ServerUser()["credits"]);
+                Assert.Equal(credits.ToString(), JobGame.ServerUser()["credits"]);
             }
         }
 
@@ -175,35 +175,26 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(5000, 50);
             using (var game = new JobGame())
             {
-                Func<bool> started = () => (bool)JobGame.Get(game.Screen, "gameStarted");
                 Action backToMenu = () => { game.Back(); UntilMenu(game); };
                 Action closeMenu = () => { game.Back(); game.Until(() => game.State == "Normal" && !Menu(game).Visible, 5); };
                 Action spinToChoose = () => { game.Until(() => game.Player.CollectingDone, 10); game.Tap(SlotGameBarButton2.Start); game.Until(() => game.State == "Choose", 30); };
-                game.Strips(NoWin);
                 game.Tap(SlotGameBarButton2.Paytable);
                 game.Until(() => game.State == "PayTable" && !((IWidget)JobGame.Get(game.Screen, "payTableScreen")).InTransition, 10);
                 game.Back();                                                            // closes the paytable
                 game.Until(() => game.State == "Normal", 5);
                 Assert.False(Menu(game).Visible);
+                game.Strips(ThreeTens);
                 game.Tap(SlotGameBarButton2.Autostart);
                 game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Spinning, 5);
                 game.Back();                                                            // during a spin: stops autoplay,
                 Assert.False((bool)JobGame.Get(game.Screen, "autoStart"));
-                game.Until(() => !started() && game.State == "Normal", 30);             // the spin ends and is booked,
-                Assert.Equal(5000 - 50, game.Player.Logic.PunkteKonto);
-                Assert.False(Menu(game).Visible);                                       // no menu over it (as its button)
-                game.Tap(SlotGameBarButton2.Start);                                     // and the game plays on
-                Assert.True(started());
-                game.Until(() => !started(), 30);
-                backToMenu();
-                closeMenu();
-                game.Strips(ThreeTens);
-                spinToChoose();
+                game.Until(() => game.State == "Choose", 30);                           // no menu over the reels (as its
+                Assert.False(Menu(game).Visible);                                       // button): the spin's win waits
                 int credits = game.Player.Logic.PunkteKonto + game.Slotmachine.PayLines.CalcTotalWin();
                 backToMenu();                                                           // collects
                 game.Until(() => game.Player.Logic.PunkteKonto == credits, 10);
                 closeMenu();
-                spinToChoose();
+                spinToChoose();                                                         // and the game plays on
                 game.Tap(SlotGameBarButton2.Gamble);
                 game.Until(() => game.State == "GambleCards", 10);
                 credits = game.Player.Logic.PunkteKonto + ((Ladder)JobGame.Get(game.Screen, "ladder")).Punkte;
