@@ -99,6 +99,7 @@ namespace EgyptianDreams.JobTests
             for (int i = 0; i < reels.Length; i++)
                 strips[i] = Enumerable.Repeat(reels[i], 40).ToArray();
         }
+
         // The base game's reel strips without their scatters: a random spin that cannot start the free games.
         public void NoScatters()
         {
