@@ -100,12 +100,26 @@ namespace EgyptianDreams.JobTests
                 strips[i] = Enumerable.Repeat(reels[i], 40).ToArray();
         }
 
+        // The first reels' strips alternate between two symbols, so any two rows in a row show both.
+        public void Alternating(int reels, SlotSymbol even, SlotSymbol odd)
+        {
+            var strips = (SlotSymbol[][])Get(Slotmachine.PARSheet, "strips");
+            for (int i = 0; i < reels; i++)
+                strips[i] = Enumerable.Range(0, 40).Select(n => n % 2 == 0 ? even : odd).ToArray();
+        }
+
         // The base game's reel strips without their scatters: a random spin that cannot start the free games.
         public void NoScatters()
         {
             var strips = (SlotSymbol[][])Get(Slotmachine.PARSheet, "strips");
             for (int i = 0; i < strips.Length; i++)
                 strips[i] = strips[i].Where(s => s != SlotSymbol.Scatter1 && s != SlotSymbol.Scatter2).ToArray();
+        }
+
+        // A player the casino server has not seen yet.
+        public static void NewUser()
+        {
+            typeof(PlayerAccount).GetProperty("UserID").SetValue(PlayerAccount.Instance, Guid.NewGuid().ToString("N"));
         }
 
         // The casino server's record of the player (null: unknown there).

@@ -23,7 +23,7 @@ namespace EgyptianDreams.JobTests
         [Fact]
         public void Job01_StartLoadsThenShowsTheGameWithTheSavedAccount()
         {
-            typeof(PlayerAccount).GetProperty("UserID").SetValue(PlayerAccount.Instance, Guid.NewGuid().ToString("N"));
+            JobGame.NewUser();
             JobGame.Save(3000, 100);
             using (var game = new JobGame(untilLoaded: false))
             {
@@ -73,9 +73,7 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(5000, 50);
             using (var game = new JobGame())
             {
-                var strips = (SlotSymbol[][])JobGame.Get(game.Slotmachine.PARSheet, "strips");
-                for (int i = 0; i < 5; i++)                                            // every line pays five Coins or more; a wild
-                    strips[i] = Enumerable.Range(0, 40).Select(n => n % 2 == 0 ? Wild : Coins).ToArray();   // in every two rows: no random mystery
+                game.Alternating(5, Wild, Coins);                                      // every line pays five Coins or more; a wild in any two rows: no random mystery
                 game.NoScatters();                                                     // the mini reels start no free games
                 var lines = new List<string>();
                 string status = null;

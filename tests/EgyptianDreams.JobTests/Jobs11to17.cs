@@ -152,7 +152,7 @@ namespace EgyptianDreams.JobTests
         [Fact]
         public void Job15_TheCasinoServerGetsTheLoginAndTheCreditsOnDeactivationAndExit()
         {
-            typeof(PlayerAccount).GetProperty("UserID").SetValue(PlayerAccount.Instance, Guid.NewGuid().ToString("N"));
+            JobGame.NewUser();
             JobGame.Save(1500, 50);
             using (var game = new JobGame())
             {

@@ -153,9 +153,7 @@ namespace EgyptianDreams.JobTests
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
             {
-                var strips = (SlotSymbol[][])JobGame.Get(game.Slotmachine.PARSheet, "strips");
-                for (int i = 0; i < 3; i++)
-                    strips[i] = Enumerable.Range(0, 40).Select(n => n % 2 == 0 ? Scatter1 : Scatter2).ToArray();
+                game.Alternating(3, Scatter1, Scatter2);
                 var free = Field<SlotSymbol[][]>(game.Slotmachine.PARSheet, "freeStrips");
                 for (int i = 0; i < free.Length; i++)                                             // no retrigger
                     free[i] = free[i].Where(x => x != Scatter1 && x != Scatter2).ToArray();
