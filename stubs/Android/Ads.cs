@@ -1,7 +1,7 @@
 // Stands in for Google Play Services Ads (Xamarin binding, namespace Android.Gms.Ads).
 // No ad network here: LoadAd 'loads' a moment later (as the real one does, off the caller's
-// call), then calls the listener's OnAdLoaded; Show prints the shown interstitial on the
-// console, then calls OnAdOpened and OnAdClosed.
+// call), then calls the listener's OnAdLoaded, or OnAdFailedToLoad with no fill while a test
+// sets NoFill; Show prints the shown interstitial on the console, then calls OnAdOpened and OnAdClosed.
 using System;
 using System.Threading.Tasks;
 using Android.Content;
@@ -13,6 +13,7 @@ namespace Android.Gms.Ads
         public virtual void OnAdLoaded() { }
         public virtual void OnAdOpened() { }
         public virtual void OnAdClosed() { }
+        public virtual void OnAdFailedToLoad(int errorCode) { }
     }
 
     public class AdRequest
@@ -25,6 +26,8 @@ namespace Android.Gms.Ads
 
     public class InterstitialAd
     {
+        public static bool NoFill;
+
         public InterstitialAd(Context context) { }
 
         public string AdUnitId { get; set; }
@@ -35,6 +38,11 @@ namespace Android.Gms.Ads
         {
             Task.Delay(200).ContinueWith(t =>
             {
+                if (NoFill)
+                {
+                    if (AdListener != null) AdListener.OnAdFailedToLoad(3);       // ERROR_CODE_NO_FILL
+                    return;
+                }
                 IsLoaded = true;
                 if (AdListener != null) AdListener.OnAdLoaded();
             });

@@ -116,6 +116,13 @@ namespace EgyptianDreams.JobTests
                 game.Until(() => Ads() == ads + 2, 5);
                 game.Wait(0.5);
                 Assert.Equal(ads + 2, Ads());
+                game.Activity.PerformResume();                                          // back from that ad
+                Android.Gms.Ads.InterstitialAd.NoFill = true;                           // resumed while no ad loads
+                game.Activity.PerformResume();
+                game.Wait(0.5);
+                Android.Gms.Ads.InterstitialAd.NoFill = false;
+                game.Activity.PerformResume();                                          // the next resume has its ad
+                game.Until(() => Ads() == ads + 3, 5);
             }
             using (var game = new JobGame(online: false))
             {

@@ -173,6 +173,7 @@ namespace EgyptianDreams.JobTests
                 game.Slotmachine.FreeGames = 0;                                                   // this free game is the last
                 game.Until(() => game.Slotmachine.DialogBox.Visible && game.State == "FeatureEndWait", 40);
                 Assert.Equal(total.ToString(), Field<string>(game.Slotmachine.DialogBox, "number"));
+                game.Back();                                                                      // no menu over the feature's end
                 game.Until(() => !Field<bool>(game.Screen, "feature") && game.State == "Normal" && game.Player.CollectingDone, 15);
                 Assert.Equal(1000 - 50 + total, game.Player.Logic.PunkteKonto);
             }

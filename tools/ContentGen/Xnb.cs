@@ -161,7 +161,7 @@ static class Xnb
     public static void Song(string name)
     {
         string ogg = PathOf(name, ".ogg");
-        if (!File.Exists(ogg)) Process.Start("sox", new[] { "-n", "-r", "44100", "-c", "1", ogg, "trim", "0", "1" }).WaitForExit();
+        if (!File.Exists(ogg)) using (Process sox = Process.Start("sox", new[] { "-n", "-r", "44100", "-c", "1", ogg, "trim", "0", "1" })) sox.WaitForExit();
         if (!File.Exists(ogg)) throw new Exception("sox failed for " + ogg);
         Write(name, "Song", new[] { R + "SongReader", R + "Int32Reader" }, w =>
         {

@@ -47,7 +47,7 @@ namespace Aztec.Objects
             start = new Vector2(slotmachine.SlotLines[startReel].SlotX, slotmachine.SlotLines[startReel].SlotY(startSlot));
             dest = new Vector2(slotmachine.SlotLines[destReel].SlotX, slotmachine.SlotLines[destReel].SlotY(destSlot));
             dp = start;
-            _scale = ReelInfo.Scale(startReel);
+            _scale = ReelInfo.Scale(startReel + 1);
             _fade = 0f;
             _state = 0;
         }

@@ -50,7 +50,7 @@ namespace Aztec.Reels
 
 		protected void SwitchState(int line, bool value)
 		{
-			disabled[PosIndexMap[line - 1]] = !value;
+			disabled[line - 1] = !value;
 		}
 
 		public void SwitchState(int line)

@@ -400,7 +400,7 @@ namespace Aztec.GameScreens
         {
             font.Spacing = -5f;
 
-            TextHelper.DrawTextEx(batch, font, text[a, b], PayTableHelper.TextPosition(a, b) + Position + new Vector2(5, -1), TextAlignment.taRight, 1.0f, Color.White);
+            TextHelper.DrawTextEx(batch, font, text[a, b], PayTableHelper.TextPosition(a, b) + Position + new Vector2(5, -1), TextAlignment.taRight, 1.0f, color);
         }
   
 

@@ -942,7 +942,7 @@ namespace RENNONEX.UI
 				{
 					spriteBatch.Draw(sheet.Texture, Position + new Vector2(240, 16)
 						, source
-						, Color.White);
+						, color);
 				}
 			}
 			finally

@@ -153,7 +153,11 @@ namespace RENNONEX.UI
 					float newScale = (float)MaxLength / (float)Text.Length;
 					TextScale = this.tempScale * newScale;
 				}
-				int length = (int)((this.Text.Length * itemWidth + (this.Text.Length > 1 ? this.Text.Length - Spacing : 0)) * TextScale);
+				else if (this.tempScale != 0)
+				{
+					TextScale = this.tempScale;
+				}
+				int length = (int)((this.Text.Length * itemWidth + (this.Text.Length > 1 ? (this.Text.Length - 1) * Spacing : 0)) * TextScale);
 				int x = length / 2;
 				int posX = (int)this.Position.X - x;
 

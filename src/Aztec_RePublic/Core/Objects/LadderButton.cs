@@ -47,7 +47,7 @@ using ShaderEffect = SpriteSheetRuntime.ShaderEffect;
 
 using Color = Microsoft.Xna.Framework.Color;
 #else
-using System.Drawing;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 #endif

@@ -48,8 +48,9 @@ namespace RENNONEX.Core.UI2
         protected override void DoHandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
             Rectangle bounds = new Rectangle((int)Position.X, (int)Position.Y, (int)(Width * Scale), (int)(Height * Scale));
+            isPressed = false;
             foreach (TouchLocation touch in touchState)
-                isPressed = touch.State != TouchLocationState.Released && bounds.Contains(touch.Position.Transform());
+                isPressed |= touch.State != TouchLocationState.Released && bounds.Contains(touch.Position.Transform());
             foreach (GestureSample gesture in gestures)
             {
                 if (gesture.GestureType != GestureType.Tap || !bounds.Contains(gesture.Position.Transform()))

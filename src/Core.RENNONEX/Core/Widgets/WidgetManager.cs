@@ -26,6 +26,7 @@ namespace RENNONEX.Core.Widgets
         private readonly List<IWidget> widgets = new List<IWidget>();
         private readonly Dictionary<string, ContentManager> contents = new Dictionary<string, ContentManager>();
         private readonly List<GestureSample> gestures = new List<GestureSample>();
+        private readonly List<IWidget> loadLater = new List<IWidget>();
         private readonly SoundManager soundManager = new SoundManager();
         private readonly TimerController timer = new TimerController();
         private readonly BlinkState blinkState = new BlinkState();
@@ -62,6 +63,7 @@ namespace RENNONEX.Core.Widgets
 
         /// <summary>
         /// Appends the widget, then calls its AddedToManager (so what it adds there comes after it).
+        /// One added after Initialize is initialized and loaded, a threaded one when the loading thread is done.
         /// </summary>
         public void AddWidget(IWidget widget)
         {
@@ -69,8 +71,10 @@ namespace RENNONEX.Core.Widgets
             widget.AddedToManager();
             if (loadingState != LoadingNone)
                 widget.Initialize();
-            if (loadingState == LoadingComplete)
+            if (loadingState == LoadingComplete || loadingState != LoadingNone && !widget.ThreadedLoading)
                 Load(widget);
+            else if (loadingState != LoadingNone)
+                loadLater.Add(widget);
         }
 
         public void RemoveWidget(IWidget widget)
@@ -178,6 +182,9 @@ namespace RENNONEX.Core.Widgets
                 ExceptionDispatchInfo.Capture(loadingError).Throw();
             if (loadingState == LoadingDone)
             {
+                foreach (IWidget widget in loadLater)
+                    Load(widget);
+                loadLater.Clear();
                 loadingState = LoadingComplete;
                 if (OnLoadingComplete != null)
                     OnLoadingComplete(this, EventArgs.Empty);

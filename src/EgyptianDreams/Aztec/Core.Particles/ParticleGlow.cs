@@ -42,7 +42,7 @@ namespace Aztec.Core.Particles
         {
             scale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(10, 15);
             position = new Vector2(580 + RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-20, 20), 980) + new Vector2(50, 0);
-            velocity.Y = -10f; 
+            velocity = new Vector2(0f, -10f);
             speed_x = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-50, 50) / 10f;
             speed_y = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(6000, 6800) / 10f;
 

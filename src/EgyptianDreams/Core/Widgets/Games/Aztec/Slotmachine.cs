@@ -1262,7 +1262,7 @@ namespace Aztec.Reels
 		public void SwitchLight(bool value)
 		{
 			foreach (SlotLine line in this.slotLines)
-				for (int index = 0; index < 3; index++)
+				for (int index = 0; index < ReelInfo.ReelCount; index++)
 					line.SwitchLight(index, value);
 		}
 

@@ -112,7 +112,7 @@ namespace Aztec.Objects
 					Rectangle sourceRectangle=sheet.SourceRectangle (this.animationIndex);
 					sourceRectangle.Y+=srcRect.Y;
 					sourceRectangle.Height=srcRect.Height;
-						spriteBatch.Draw (sheet.Texture, drawPosition+scaleOffset,sourceRectangle, Color.White,this.Rotation,Vector2.Zero,Scale,SpriteEffects.None,0f);
+						spriteBatch.Draw (sheet.Texture, drawPosition+scaleOffset,sourceRectangle, fadeColor,this.Rotation,Vector2.Zero,Scale,SpriteEffects.None,0f);
 					} finally{ if (batch) spriteBatch.End (); }
 				
 			}

@@ -65,6 +65,7 @@ namespace Aztec.Objects
             Visible = false;
             enabled = false;
             animation.Stop();
+            animation_scale.Stop();
         }
 
         public override void LoadContent(ContentManager content)

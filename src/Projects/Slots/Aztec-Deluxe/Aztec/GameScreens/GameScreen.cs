@@ -312,7 +312,7 @@ namespace Aztec.GameScreens
                         ExitGame();
                     }
                 }
-                else if (!gameStarted)
+                else if (!gameStarted && GameStateIs(GameState.Normal))
                 {
                     ShowMenu();
                 }

@@ -19,12 +19,19 @@ namespace RENNONEX.Core.AdNetworks.AdMob
             listener = new adListener();
             listener.AdLoaded += Listener_AdLoaded;
             listener.AdClosed += listener_AdClosed;
+            listener.AdFailedToLoad += listener_AdFailedToLoad;
             ad.AdListener = listener;
         }
 
         static void listener_AdClosed(object sender, EventArgs e)
         {
             active = false;
+        }
+
+        static void listener_AdFailedToLoad(object sender, EventArgs e)
+        {
+            active = false;
+            if (counter > 0) counter--;
         }
 
         static void Listener_AdLoaded(object sender, EventArgs e)

@@ -14,6 +14,7 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         public event EventHandler AdLoaded;
         public event EventHandler AdClosed;
         public event EventHandler AdOpend;
+        public event EventHandler AdFailedToLoad;
         public override void OnAdLoaded()
         {
             if (AdLoaded != null)
@@ -28,6 +29,11 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         {
             if (AdOpend != null)
                 AdOpend(this, EventArgs.Empty);
+        }
+        public override void OnAdFailedToLoad(int errorCode)
+        {
+            if (AdFailedToLoad != null)
+                AdFailedToLoad(this, EventArgs.Empty);
         }
     }
 }
