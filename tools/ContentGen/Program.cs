@@ -9,7 +9,7 @@ namespace ContentGen;
 
 static class Program
 {
-    // SlotSymbol order (src/Core.Aztec/Logic/enums.cs): one colour and one name per frame of the symbols sheet
+    // SlotSymbol order (src/Aztec/Logic/enums.cs): one colour and one name per frame of the symbols sheet
     static readonly string[] Names = { "Mystery", "Wild", "Diamond", "Ring", "Bar", "Statue", "Ace", "King", "Queen", "Jack",
         "Ten", "Nine", "Scatter1", "Scatter2", "Coins", "Bk", "Teaser", "Scatter", "Mystery1", "Mystery2" };
     static readonly int[] Colors = { 0x8E24AA, 0xFFC400, 0x00E5FF, 0xFF6D00, 0x795548, 0x9E9E9E, 0xE53935, 0x1E63E5, 0xD81B60, 0x2E7D32,
