@@ -148,7 +148,7 @@ namespace Aztec.Objects
         {
             StopAnimation();
             int payIndex = 0;
-            int[,] winMap = new int[slotLines.Count, ReelInfo.ReelCount];
+            int[,] winMap = new int[slotLines.Count, ReelInfo.SlotsPerReel];
 
             winLine.ToSlotMap(ref winMap, true, feature);
 
@@ -191,7 +191,7 @@ namespace Aztec.Objects
         {
             for (int slotLine = 0; slotLine < slotLines.Count; slotLine++)
             {
-                for (int slotReel = 0; slotReel < ReelInfo.ReelCount; slotReel++)
+                for (int slotReel = 0; slotReel < ReelInfo.SlotsPerReel; slotReel++)
                 {
                     SlotAnimation ani = animations[slotLine, slotReel];
 
@@ -229,7 +229,7 @@ namespace Aztec.Objects
 
             for (int line = 0; line < 10; line++)
             {
-                for (int slot = 0; slot < ReelInfo.ReelCount; slot++)
+                for (int slot = 0; slot < ReelInfo.SlotsPerReel; slot++)
                 {
                     SlotAnimation ani = animations[line, slot];
 
@@ -264,7 +264,7 @@ namespace Aztec.Objects
             {
                 for (int line = 0; line < 10; line++)
                 {
-                    for (int slot = 0; slot < ReelInfo.ReelCount; slot++)
+                    for (int slot = 0; slot < ReelInfo.SlotsPerReel; slot++)
                     {
                         SlotAnimation ani = animationsOverlay[line, slot];
 
@@ -298,7 +298,7 @@ namespace Aztec.Objects
 
             for (int line = 0; line < slotLines.Count; line++)
             {
-                for (int slot = 0; slot < ReelInfo.ReelCount; slot++)
+                for (int slot = 0; slot < ReelInfo.SlotsPerReel; slot++)
                 {
                     SlotAnimation ani = animations[line, slot];
 
@@ -328,7 +328,7 @@ namespace Aztec.Objects
             {
                 Vector2 pos = new Vector2(slotLines[line].SlotX, slotLines[line].SlotY(0));
 
-                for (int slot = 0; slot < ReelInfo.ReelCount; slot++)
+                for (int slot = 0; slot < ReelInfo.SlotsPerReel; slot++)
                 {
                     drawPositions[line, slot] = pos;
                     pos.Y += ReelInfo.ScaledHeight(line);

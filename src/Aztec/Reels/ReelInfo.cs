@@ -7,7 +7,7 @@ namespace Aztec.Reels
     {
         public static int Width = 222;
         public static int Height = 188;
-        public static int ReelCount = 12;
+        public static int SlotsPerReel = 12;
         public static Vector2 ReelOffset = new Vector2(0, 0);
 
         public static int ScaledWidth(int line)

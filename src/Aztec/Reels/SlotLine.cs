@@ -149,9 +149,9 @@ namespace Aztec.Reels
 
             // the strip runs from the stop of the game (slot 0 .. distance - 1) up to the old window
             int distance = Math.Max(Window, (int)(Speed * (stopTime - BrakeTime / 2)));
-            int[] old = reel.GetSlots;
+            int[] old = reel.Slots;
             reel.Init(distance + Window);
-            int[] slots = reel.GetSlots;
+            int[] slots = reel.Slots;
 
             for (int i = 0; i < distance; i++)
                 slots[i] = (int)(i >= 1 && i <= rows ? values.GetValues(index, i - 1) : values.StripSymbol(index, i - 1));
@@ -217,7 +217,7 @@ namespace Aztec.Reels
             spinning = false;
 
             int[] window = new int[Window];
-            Array.Copy(reel.GetSlots, window, Window);
+            Array.Copy(reel.Slots, window, Window);
             reel.Init(Window);
             reel.SetSlots(window);
 
@@ -279,7 +279,7 @@ namespace Aztec.Reels
 
         int Shown(int slot)
         {
-            return animated[slot] ? saved[slot] : reel.GetSlots[slot + 1];
+            return animated[slot] ? saved[slot] : reel.Slots[slot + 1];
         }
 
         void SetSlot(int slot, SlotSymbol symbol)
@@ -287,7 +287,7 @@ namespace Aztec.Reels
             if (animated[slot])
                 saved[slot] = (int)symbol;
             else
-                reel.GetSlots[slot + 1] = (int)symbol;
+                reel.Slots[slot + 1] = (int)symbol;
         }
 
         public void SwitchSymbol(int slot, SlotSymbol symbol)
@@ -327,7 +327,7 @@ namespace Aztec.Reels
             if (animated[slot] == value)
                 return;
 
-            int[] slots = reel.GetSlots;
+            int[] slots = reel.Slots;
             if (value)
             {
                 saved[slot] = slots[slot + 1];
@@ -361,7 +361,7 @@ namespace Aztec.Reels
             Array.Clear(animated, 0, animated.Length);
             reel.Init(Window);
             for (int k = 0; k < Window; k++)
-                reel.GetSlots[k] = (int)symbol(k);
+                reel.Slots[k] = (int)symbol(k);
         }
 
         Rectangle Bounds()

@@ -275,7 +275,7 @@ namespace Aztec.Reels
 			this.stopValues = new SlotMatrix();
 			this.oldStopValues = new SlotMatrix();
 			this.payLines = new PayLines();
-			this.animationMap = new int[10, 12];
+			this.animationMap = new int[SlotMatrix.Lines, SlotMatrix.Slots];
 
 			aniPlayer = new AnimationPlayer(manager, this);
 			aniPlayer.Visible = true;
@@ -379,7 +379,7 @@ namespace Aztec.Reels
 
 		public override void Initialize()
 		{
-			parSheet.Initialize(10, 12);
+			parSheet.Initialize(SlotMatrix.Lines, SlotMatrix.Slots);
 
 			this.manager.Timer.AddTimer("finished_wait", TimeSpan.FromMilliseconds(320.0));
 			this.manager.Timer.AddTimer("animation_wait", TimeSpan.FromSeconds(2.0));
@@ -466,7 +466,7 @@ namespace Aztec.Reels
 
 			if (Shaking)
 			{
-				ShakingValue = new Vector2((float)CasinoRNG.GetNumberRange(-6, 6), (float)CasinoRNG.GetNumberRange(-6, 6));
+				ShakingValue = new Vector2(CasinoRNG.GetNumberRange(-6, 6), CasinoRNG.GetNumberRange(-6, 6));
 			}
 
 			if (slotState == SlotMachineState.Starting)
@@ -476,18 +476,18 @@ namespace Aztec.Reels
 
 			if (slotState == SlotMachineState.Spinning)
 			{
-				bool b = false;
+				bool running = false;
 				for (int i = 0; i < 5; i++)
 				{
 					if (!slotLines[i].Stopped)
 					{
-						b = true;
+						running = true;
 
 						break;
 					}
 				}
 
-				if (!b)
+				if (!running)
 				{
 					for (int i = 0; i < 5; i++)
 					{
@@ -522,17 +522,17 @@ namespace Aztec.Reels
 					stopValues.PrepareMystery();
 				}
 
-				b = false;
+				running = false;
 				foreach (SlotLine line in this.slotLines)
 				{
 					if (!line.Stopped)
 					{
-						b = true;
+						running = true;
 						break;
 					}
 				}
 
-				if (!b)
+				if (!running)
 				{
 					// start loading the animations as early as possible
 
@@ -748,7 +748,7 @@ namespace Aztec.Reels
 							SlotLines[i].SlotX,
 							SlotLines[i].SlotY(0),
 							ReelInfo.ScaledWidth(i + 1),
-							ReelInfo.ScaledHeight(i + 1) * (i < 5 ? 4 : 12));
+							ReelInfo.ScaledHeight(i + 1) * SlotMatrix.Rows(i));
 
 					 spriteBatch.Draw(textureBlank, rect, Color.Black);
 					}
@@ -769,7 +769,7 @@ namespace Aztec.Reels
 						SlotLines[i].SlotX,
 						SlotLines[i].SlotY(0),
 						ReelInfo.ScaledWidth(i + 1),
-						ReelInfo.ScaledHeight(i + 1) * (i < 5 ? 4 : 12));
+						ReelInfo.ScaledHeight(i + 1) * SlotMatrix.Rows(i));
 
 					spriteBatch.Draw(textureBlank, rect, Color.Transparent);
 				}
@@ -1006,7 +1006,6 @@ namespace Aztec.Reels
 			{
 				if (!this.stopped)
 				{
-					int num = this.stopValues.RandomMysterCount;
 					foreach (SlotLine line in this.slotLines)
 						line.Stop();
 
@@ -1115,10 +1114,8 @@ namespace Aztec.Reels
 		}
 		public void StartSlotAnimationByMap(bool force)
 		{
-			int[,] map = new int[10, 12];
+			int[,] map = new int[SlotMatrix.Lines, SlotMatrix.Slots];
 			this.payLines.ToAnimationMap(ref map, scatterCount > 2 || feature);
-
-			bool winalert = this.PayLines.WinAlert;
 
 			for (int col = map.GetLowerBound(0); col <= map.GetUpperBound(0); col++)
 			{
@@ -1136,7 +1133,7 @@ namespace Aztec.Reels
 
 							if (type == SlotAnimationType.Scatter1)
 							{
-								if (row + 1 < 12)
+								if (row + 1 < SlotMatrix.Slots)
 								{
 									slotAnimations.Animate(col, row + 1, SlotAnimationType.Scatter2, false, false);
 									slotLines[col].SetAnimation(row + 1, true);
@@ -1152,7 +1149,7 @@ namespace Aztec.Reels
 							}
 							else if (type == SlotAnimationType.Wild1)
 							{
-								if (row + 1 < 12)
+								if (row + 1 < SlotMatrix.Slots)
 								{
 									slotAnimations.Animate(col, row + 1, SlotAnimationType.Wild2, false, false);
 									slotLines[col].SetAnimation(row + 1, true);
@@ -1177,7 +1174,7 @@ namespace Aztec.Reels
 
 		public void SwitchLightByMap()
 		{
-			int[,] map = new int[10, 12];
+			int[,] map = new int[SlotMatrix.Lines, SlotMatrix.Slots];
 			this.payLines.ToAnimationMap(ref map, this.feature);
 
 			for (int xx = map.GetLowerBound(0); xx <= map.GetUpperBound(0); xx++)
@@ -1187,7 +1184,7 @@ namespace Aztec.Reels
 
 		public void SwitchLightByLine(Aztec.Logic.PayLine line, bool feature)
 		{
-			int[,] map = new int[10, 12];
+			int[,] map = new int[SlotMatrix.Lines, SlotMatrix.Slots];
 			line.ToAnimationMap(ref map, true, feature);
 
 			for (int xx = map.GetLowerBound(0); xx <= map.GetUpperBound(0); xx++)
@@ -1218,7 +1215,7 @@ namespace Aztec.Reels
 			{
 				foreach (SlotLine line in this.slotLines)
 				{
-					for (int index = 0; index < ReelInfo.ReelCount; index++)
+					for (int index = 0; index < ReelInfo.SlotsPerReel; index++)
 					{
 						line.SetAnimation(index, false);
 						line.SwitchLight(index, true);
@@ -1262,7 +1259,7 @@ namespace Aztec.Reels
 		public void SwitchLight(bool value)
 		{
 			foreach (SlotLine line in this.slotLines)
-				for (int index = 0; index < ReelInfo.ReelCount; index++)
+				for (int index = 0; index < ReelInfo.SlotsPerReel; index++)
 					line.SwitchLight(index, value);
 		}
 

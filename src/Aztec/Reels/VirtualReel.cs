@@ -33,7 +33,7 @@ namespace Aztec.Reels
 			this.teaser = teaser;
             slots = new int[slotCount];
 
-            spinPosition = (slotCount - (ReelInfo.ReelCount + 3)) * ReelInfo.Height;
+            spinPosition = (slotCount - (ReelInfo.SlotsPerReel + 3)) * ReelInfo.Height;
         }
 
         public void Init(int slotCount)
@@ -41,7 +41,7 @@ namespace Aztec.Reels
             this.slotCount = slotCount;
             slots = new int[slotCount];
 
-            spinPosition = (slotCount - (ReelInfo.ReelCount + 3)) * ReelInfo.Height;
+            spinPosition = (slotCount - (ReelInfo.SlotsPerReel + 3)) * ReelInfo.Height;
         }
 
         public int SpinPosition
@@ -67,7 +67,7 @@ namespace Aztec.Reels
             slots.CopyTo(this.slots, 0);
         }
 
-        public int[] GetSlots
+        public int[] Slots
         {
             get { return slots; }
         }
@@ -80,12 +80,12 @@ namespace Aztec.Reels
 
 			float posY = ((float)slotCount * ReelInfo.Height - spinPosition) / (float)ReelInfo.Height;
 			int id = (slotCount - 1) - (int)Math.Ceiling (posY);
-			decimal reminder = (decimal)posY - decimal.Truncate ((decimal)posY);
+			decimal remainder = (decimal)posY - decimal.Truncate ((decimal)posY);
 
-			Vector2 symbolOffset = new Vector2 (destRect.X, destRect.Y - ((int)(ReelInfo.ScaledHeight (line + 1) * 2)));
-			if (reminder > (decimal)0.0f)
+			Vector2 symbolOffset = new Vector2 (destRect.X, destRect.Y - (ReelInfo.ScaledHeight (line + 1) * 2));
+			if (remainder > 0)
 			{
-				symbolOffset.Y += currentHeight + (int)(currentHeight * (float)reminder);
+				symbolOffset.Y += currentHeight + (int)(currentHeight * (float)remainder);
 			}
 			else
 			{
@@ -94,7 +94,7 @@ namespace Aztec.Reels
 			symbolOffset.Y -= currentHeight;
 
 			int i;
-			for (i = 1; i < ReelInfo.ReelCount + 4; ++i)
+			for (i = 1; i < ReelInfo.SlotsPerReel + 4; ++i)
 			{
 				Rectangle sourceRect = sheet.SourceRectangle(slots[id + i]);
 				if ((!oversize && !SlotInfo.IsOversizeSymbol( (SlotSymbol) slots[id + i])) || (oversize && SlotInfo.IsOversizeSymbol( (SlotSymbol) slots[id + i])))
@@ -120,12 +120,12 @@ namespace Aztec.Reels
 
 			float posY = ((float)slotCount * ReelInfo.Height - spinPosition) / (float)ReelInfo.Height;
 			int id = (slotCount - 1) - (int)Math.Ceiling (posY);
-			decimal reminder = (decimal)posY - decimal.Truncate ((decimal)posY);
+			decimal remainder = (decimal)posY - decimal.Truncate ((decimal)posY);
 
-			Vector2 symbolOffset = new Vector2 (destRect.X, destRect.Y - ((int)(ReelInfo.ScaledHeight (line + 1) * 2)));
-			if (reminder > (decimal)0.0f)
+			Vector2 symbolOffset = new Vector2 (destRect.X, destRect.Y - (ReelInfo.ScaledHeight (line + 1) * 2));
+			if (remainder > 0)
 			{
-				symbolOffset.Y += currentHeight + (int)(currentHeight * (float)reminder);
+				symbolOffset.Y += currentHeight + (int)(currentHeight * (float)remainder);
 			}
 			else
 			{
@@ -137,7 +137,7 @@ namespace Aztec.Reels
 			int maxCheck = (line > 4) ? 16 : 6;
 			for (i = 1; i < maxCheck; ++i)
 			{
-				if (slots[id + i] == 12 && teaser.Enabled) 
+				if (slots[id + i] == (int)SlotSymbol.Scatter1 && teaser.Enabled) 
 				{
 					teaser.Draw(batch, symbolOffset, ReelInfo.Scale (line + 1));
 				}

@@ -57,26 +57,26 @@ namespace Aztec.Reels
 			{
 				Vector2 current = indexes[Idx];
 				int reel = (int) current.X + 1;
-				Vector2 position = new Vector2((float) slotmachine.SlotLines[(int) current.X].SlotX + (float) ReelInfo.ScaledWidth(reel) + 9f*ReelInfo.Scale(reel), (float) slotmachine.SlotLines[(int) current.X].SlotY((int) current.Y));
+				Vector2 position = new Vector2(slotmachine.SlotLines[(int) current.X].SlotX + ReelInfo.ScaledWidth(reel) + 9f*ReelInfo.Scale(reel), slotmachine.SlotLines[(int) current.X].SlotY((int) current.Y));
 				if (Idx + 1 > indexes.GetUpperBound(0))
 					break;
 				Vector2 next = indexes[Idx + 1];
-				if ((double) next.Y != (double) current.Y)
+				if (next.Y != current.Y)
 				{
-					if ((double) next.Y > (double) current.Y)
+					if (next.Y > current.Y)
 					{
-						if ((int) ((double) next.Y + 1.0 - ((double) current.Y + 1.0)) > 1)
-							infos[Idx] = new WinLineElementInfo(WinLineElement.wleLeftLong, new Vector2(position.X, position.Y + (float) ReelInfo.ScaledHeight(reel) + (float) (ReelInfo.ScaledHeight(reel)/2)), payline.Line, ReelInfo.Scale(reel));
+						if ((int) (next.Y - current.Y) > 1)
+							infos[Idx] = new WinLineElementInfo(WinLineElement.wleLeftLong, new Vector2(position.X, position.Y + ReelInfo.ScaledHeight(reel) + ReelInfo.ScaledHeight(reel)/2), payline.Line, ReelInfo.Scale(reel));
 						else
-							infos[Idx] = new WinLineElementInfo(WinLineElement.wleLeftShort, new Vector2(position.X, position.Y + (float) ReelInfo.ScaledHeight(reel)), payline.Line, ReelInfo.Scale(reel));
+							infos[Idx] = new WinLineElementInfo(WinLineElement.wleLeftShort, new Vector2(position.X, position.Y + ReelInfo.ScaledHeight(reel)), payline.Line, ReelInfo.Scale(reel));
 					}
-					else if ((int) ((double) current.Y + 1.0 - ((double) next.Y + 1.0)) > 1)
-						infos[Idx] = new WinLineElementInfo(WinLineElement.wleRightLong, new Vector2(position.X, position.Y - (float) (ReelInfo.ScaledHeight(reel)/2)), payline.Line, ReelInfo.Scale(reel));
+					else if ((int) (current.Y - next.Y) > 1)
+						infos[Idx] = new WinLineElementInfo(WinLineElement.wleRightLong, new Vector2(position.X, position.Y - ReelInfo.ScaledHeight(reel)/2), payline.Line, ReelInfo.Scale(reel));
 					else
 						infos[Idx] = new WinLineElementInfo(WinLineElement.wleRightShort, new Vector2(position.X, position.Y), payline.Line, ReelInfo.Scale(reel));
 				}
 				else
-					infos[Idx] = new WinLineElementInfo(WinLineElement.wleNormal, new Vector2(position.X, position.Y + (float) (ReelInfo.ScaledHeight(reel)/2)), payline.Line, ReelInfo.Scale(reel));
+					infos[Idx] = new WinLineElementInfo(WinLineElement.wleNormal, new Vector2(position.X, position.Y + ReelInfo.ScaledHeight(reel)/2), payline.Line, ReelInfo.Scale(reel));
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Aztec.Reels
 			{
 				for (int y = map.GetLowerBound(1); y <= map.GetUpperBound(1); y++)
 				{
-					if (map[x, y] != (byte) 0)
+					if (map[x, y] != 0)
 					{
 						info.SlotX = slotmachine.SlotLines[x].SlotX + ReelInfo.ScaledWidth(x + 1)/2;
 						info.SlotY = slotmachine.SlotLines[x].SlotY(y) + ReelInfo.ScaledHeight(x + 1)/2;

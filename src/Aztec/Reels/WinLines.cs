@@ -275,9 +275,7 @@ namespace Aztec.Reels
 
 				if (delay)
 				{
-					float f = (80*payLines.WinCount) + 2000;
-
-					tmrDelay.Start(TimeSpan.FromMilliseconds(f));
+					tmrDelay.Start(TimeSpan.FromMilliseconds(80 * payLines.WinCount + 2000));
 					tmrLine.Start(TimeSpan.FromMilliseconds(50));
 
 					manager.SoundManager.PlayMusic("winlines", false);
@@ -295,7 +293,7 @@ namespace Aztec.Reels
 
 		public void PlayWinSound(bool feature)
 		{
-			float f2 = Logic.WinLineHelper.WinAnimationDuration(payLines);
+			float duration = Logic.WinLineHelper.WinAnimationDuration(payLines);
 
 			if (feature)
 			{
@@ -304,9 +302,9 @@ namespace Aztec.Reels
 				abortFinished = true;
 				return;
 			}
-			Timers.StartTimer(timerFinished, TimeSpan.FromMilliseconds(f2 + 600));
+			Timers.StartTimer(timerFinished, TimeSpan.FromMilliseconds(duration + 600));
 			payLines.CalcTotalWin();
-			winSound.PlayWinSound(f2, f2 >= 3000, payLines.MaxWinCount > 4, payLines.ScatterWin, feature, payLines.WinAlert);
+			winSound.PlayWinSound(duration, duration >= 3000, payLines.MaxWinCount > 4, payLines.ScatterWin, feature, payLines.WinAlert);
 		}
 
 		public void StopAnimation()
