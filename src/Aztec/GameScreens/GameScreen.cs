@@ -1268,7 +1268,7 @@ namespace Aztec.GameScreens
                 playerUI.UpdateLinePays(0, 0, false);
                 playerUI.UpdateGamePays(0);
                 slotMachine.StopWinAnimation();
-                dialogbox.Freispiele = slotMachine.ScatterCount;
+                dialogbox.ScatterCount = slotMachine.ScatterCount;
 
                 gameState = GameState.FeatureStartAnimation;
                 featureSplash.FadeInTransition(TimeSpan.FromMilliseconds(600));

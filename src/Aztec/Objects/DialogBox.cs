@@ -23,12 +23,12 @@ namespace Aztec.Objects
         private Slotmachine slotmachine;
         private SimpleTimer timer = new SimpleTimer();
         private bool open;
-        private int freispiele;
+        private int scatterCount;
 
         /// <summary>The scatter count that won the feature (it sets the multiplier shown).</summary>
-        public int Freispiele
+        public int ScatterCount
         {
-            set { freispiele = value; }
+            set { scatterCount = value; }
         }
 
         public int FeatureGewinn;
@@ -52,7 +52,7 @@ namespace Aztec.Objects
             switch (type)
             {
                 case DialogBoxType.FeatureStart:
-                    Open((int)type, slotmachine.FreeGames.ToString(), String.Format("ALL WINS x{0}", OddsTable.FreeSpinsMultiplier(freispiele)));
+                    Open((int)type, slotmachine.FreeGames.ToString(), String.Format("ALL WINS x{0}", OddsTable.FreeSpinsMultiplier(scatterCount)));
                     break;
                 case DialogBoxType.FeatureRetrigger:
                     Open((int)type, slotmachine.FreeGames.ToString(), MultiLanguageSupport.GetLocalizedString("status_feature_retrigger"));

@@ -1,6 +1,7 @@
 using System;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.Interfaces;
+using Aztec.Logic;
 using Aztec.Reels;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -108,8 +109,8 @@ namespace Aztec.Objects
                 spriteBatch.Begin();
                 try
                 {
-                    spriteBatch.Draw(slotmachine.SheetSymbols.Texture, p, slotmachine.SheetSymbols.SourceRectangle(18), Color.White, 0, Vector2.Zero, ReelInfo.Scale(_reel), SpriteEffects.None, 0);
-                    spriteBatch.Draw(slotmachine.SheetSymbols.Texture, p + new Vector2(0, ReelInfo.ScaledHeight(_reel)), slotmachine.SheetSymbols.SourceRectangle(19), Color.White, 0, Vector2.Zero, ReelInfo.Scale(_reel), SpriteEffects.None, 0);
+                    spriteBatch.Draw(slotmachine.SheetSymbols.Texture, p, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Mystery1), Color.White, 0, Vector2.Zero, ReelInfo.Scale(_reel), SpriteEffects.None, 0);
+                    spriteBatch.Draw(slotmachine.SheetSymbols.Texture, p + new Vector2(0, ReelInfo.ScaledHeight(_reel)), slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Mystery2), Color.White, 0, Vector2.Zero, ReelInfo.Scale(_reel), SpriteEffects.None, 0);
                     if (animation1.Enabled)
                     {
                         animation1.Draw(spriteBatch, p, ReelInfo.Scale(_reel), false);

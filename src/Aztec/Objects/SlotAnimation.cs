@@ -17,7 +17,7 @@ namespace Aztec.Objects
 			private bool enabled;
 			internal bool isLoaded;
 			private	bool loop;
-			internal bool animation;
+			internal bool animating;
 			internal SimpleTimer loopwait=new SimpleTimer();
 			internal SimpleTimer startWait=new SimpleTimer();
 			public int LoopAt;
@@ -38,7 +38,7 @@ namespace Aztec.Objects
 						animationIndex =StartIndex;
 						elapsedTime = 0;
 						loop=false;
-					animation=value;
+					animating=value;
 						if (StartDelay != TimeSpan.Zero) {
 							startWait.Start(StartDelay);
 						}
@@ -57,7 +57,7 @@ namespace Aztec.Objects
 
 			public bool IsAnimating
 			{
-				get{return animation;}
+				get{return animating;}
 			}
 			
 			private float scale = 1;
@@ -98,7 +98,7 @@ namespace Aztec.Objects
 			{
 				if(Enabled)
 				{
-					if (animation)
+					if (animating)
 					{
 						if (StartDelay!= TimeSpan.Zero) {
 							startWait.Update(gameTime);
@@ -136,7 +136,7 @@ namespace Aztec.Objects
 								}
 								else
 								{
-									animation=false;
+									animating=false;
 										if(OnFinished!= null)
 										{
 											OnFinished(this, EventArgs.Empty);

@@ -14,7 +14,7 @@ namespace Aztec.Objects
         Slotmachine slotmachine;
         Vector2 start;
         Vector2 dest;
-        Vector2 dp;
+        Vector2 drawPosition;
         float _scale = 1f;
         Point startCoord;
         Point destCoord;
@@ -46,7 +46,7 @@ namespace Aztec.Objects
             _destScale = ReelInfo.Scale(destReel + 1);
             start = new Vector2(slotmachine.SlotLines[startReel].SlotX, slotmachine.SlotLines[startReel].SlotY(startSlot));
             dest = new Vector2(slotmachine.SlotLines[destReel].SlotX, slotmachine.SlotLines[destReel].SlotY(destSlot));
-            dp = start;
+            drawPosition = start;
             _scale = ReelInfo.Scale(startReel + 1);
             _fade = 0f;
             _state = 0;
@@ -100,7 +100,7 @@ namespace Aztec.Objects
                     case 0:
                         if (!animation.Enabled)
                         {
-                            dp = dest;
+                            drawPosition = dest;
                             _fade = 1f;
                             _scale = _destScale;
                             _state = 1;
@@ -108,7 +108,7 @@ namespace Aztec.Objects
                         }
                         else
                         {
-                            dp = new Vector2(MathHelper.SmoothStep(start.X, dest.X, animation.Position),
+                            drawPosition = new Vector2(MathHelper.SmoothStep(start.X, dest.X, animation.Position),
                             MathHelper.SmoothStep(start.Y, dest.Y, animation.Position));
                             _scale = MathHelper.SmoothStep(_startScale, _destScale, animation.Position);
                             _fade = animation.Position;
@@ -174,7 +174,7 @@ namespace Aztec.Objects
                     spriteBatch.Begin();
                     try
                     {
-                        spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp,
+                        spriteBatch.Draw(slotmachine.SheetSymbols.Texture, drawPosition,
                             slotmachine.sheetSymbols.SourceRectangle((int)Symbol),
                             Color.White, 0, Vector2.Zero, _destScale, SpriteEffects.None, 0);
                     }
@@ -187,7 +187,7 @@ namespace Aztec.Objects
                 try
                 {
                     var hlCenter = new Vector2(Texture.Width / 2,Texture.Height / 2);
-                    spriteBatch.Draw(Texture, dp-new Vector2(11f,7f) + hlCenter * _destScale, null, Color.White * _fade, 0, hlCenter, _scale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(Texture, drawPosition-new Vector2(11f,7f) + hlCenter * _destScale, null, Color.White * _fade, 0, hlCenter, _scale, SpriteEffects.None, 0);
                 }
                 finally
                 {

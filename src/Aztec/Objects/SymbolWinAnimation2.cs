@@ -74,7 +74,7 @@ namespace Aztec.Objects
 			if (Enabled)
 			{
 				UpdateScaleAnimation (gameTime);
-				UpdateLightLeftAnimation (gameTime);
+				UpdateShineAnimation (gameTime);
 			}
 		}
 		
@@ -113,7 +113,7 @@ namespace Aztec.Objects
 			}
 		}
 		
-		protected void UpdateLightLeftAnimation(GameTime gameTime)
+		protected void UpdateShineAnimation(GameTime gameTime)
 		{
 			if (animationShine.Enabled)
 			{

@@ -12,7 +12,7 @@ namespace Aztec.Objects
 {
     public class TeaserAnimation : Widget
     {
-        RENNONEX.Core.Animation.TimeBasedAnimation timer = new RENNONEX.Core.Animation.TimeBasedAnimation();
+        RENNONEX.Core.Animation.TimeBasedAnimation fade = new RENNONEX.Core.Animation.TimeBasedAnimation();
 
         RENNONEX.Core.Animation.TimeBasedAnimation scale = new RENNONEX.Core.Animation.TimeBasedAnimation();
 
@@ -51,7 +51,7 @@ namespace Aztec.Objects
 
         public void Start()
         {
-            timer.Start(TimeSpan.FromMilliseconds(150), 1);
+            fade.Start(TimeSpan.FromMilliseconds(150), 1);
             scale.Start(TimeSpan.FromMilliseconds(175), 1);
             _state = 0;
             _scalestate = 0;
@@ -72,7 +72,7 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, position, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser), Color * timer.Position);
+                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, position, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser), Color * fade.Position);
             }
         }
 
@@ -80,7 +80,7 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp, sourceRect, Color * timer.Position);
+                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp, sourceRect, Color * fade.Position);
             }
         }
 
@@ -88,7 +88,7 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp, sourceRect, Color * timer.Position,0,Vector2.Zero,scale, SpriteEffects.None,0);
+                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp, sourceRect, Color * fade.Position,0,Vector2.Zero,scale, SpriteEffects.None,0);
             }
         }
 
@@ -96,12 +96,12 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                float sca = 0.2f * scale *this.scale.Position;
+                float scaleBoost = 0.2f * scale *this.scale.Position;
 
-                Vector2 midp = new Vector2(slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild).Width / 2, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild).Height / 2);
-                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp +midp * scale, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild), Color, 0, midp, scale + sca, SpriteEffects.None, 0);
-                midp = new Vector2(slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser).Width / 2, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser).Height / 2);
-                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp + midp*scale, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser), Color * timer.Position , 0, midp, scale + sca, SpriteEffects.None, 0);
+                Vector2 origin = new Vector2(slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild).Width / 2, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild).Height / 2);
+                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp +origin * scale, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Wild), Color, 0, origin, scale + scaleBoost, SpriteEffects.None, 0);
+                origin = new Vector2(slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser).Width / 2, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser).Height / 2);
+                spriteBatch.Draw(slotmachine.SheetSymbols.Texture, dp + origin*scale, slotmachine.SheetSymbols.SourceRectangle((int)SlotSymbol.Teaser), Color * fade.Position , 0, origin, scale + scaleBoost, SpriteEffects.None, 0);
             }
         }
 
@@ -110,23 +110,23 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                timer.Update(gameTime);
+                fade.Update(gameTime);
                 scale.Update(gameTime);
                 wait.Update(gameTime);
                 switch (_state)
                 {
                     case 0: // warte auf Animation 1
                         {
-                            if (!timer.Enabled)
+                            if (!fade.Enabled)
                             {
                                 _state = 1;
-                                timer.Start(TimeSpan.FromMilliseconds(400), -1);
+                                fade.Start(TimeSpan.FromMilliseconds(400), -1);
                             }
                             break;
                         }
                     case 1: // warte auf Animation 2
                         {
-                            if (!timer.Enabled)
+                            if (!fade.Enabled)
                             {
                                 Visible = false;
                                 _state = -1;

@@ -38,7 +38,7 @@ namespace Aztec.Objects
 
         private TimeBasedAnimation animation_move = new TimeBasedAnimation();
         private int _state = -1;
-        private int _m_state = -1;
+        private int _moveState = -1;
 
 
         //
@@ -107,7 +107,7 @@ namespace Aztec.Objects
             animation.Start(TimeSpan.FromMilliseconds(1800), 1);
 
             _state = 0;
-            _m_state = 0;
+            _moveState = 0;
 
             Visible = true;
             text.Visible = true;
@@ -209,7 +209,7 @@ namespace Aztec.Objects
                     sheet.Texture,
                     Position
                         + new Vector2(-500, 0)
-                        + new Vector2(1400, 0) * (float)animation.Position,
+                        + new Vector2(1400, 0) * animation.Position,
                     sheet.SourceRectangle(1),
                     Color.White,
                     0,
@@ -237,14 +237,14 @@ namespace Aztec.Objects
                 //
                 // moving animation
                 //
-                switch (_m_state)
+                switch (_moveState)
                 {
                     case 0:
 
                         animation_move.Update(gameTime);
                         if (!animation_move.Enabled)
                         { 
-                            _m_state = 1;
+                            _moveState = 1;
                             animation_move.Start(TimeSpan.FromMilliseconds(50), 1);
                         }
                         else
@@ -257,7 +257,7 @@ namespace Aztec.Objects
                         animation_move.Update(gameTime);
                         if (!animation_move.Enabled)
                         {
-                            _m_state = 2;
+                            _moveState = 2;
                             animation_move.Start(TimeSpan.FromMilliseconds(50), -1);
                         }
                         else
@@ -270,7 +270,7 @@ namespace Aztec.Objects
                         animation_move.Update(gameTime);
                         if (!animation_move.Enabled)
                         {
-                            _m_state = -1;
+                            _moveState = -1;
                         }
                         else
                         {

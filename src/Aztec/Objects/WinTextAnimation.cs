@@ -89,7 +89,7 @@ namespace Aztec.Objects
         {
             if (enabled)
             {
-                Vector2 mdp = new Vector2(itemWidth / 2, itemHeight / 2);
+                Vector2 origin = new Vector2(itemWidth / 2, itemHeight / 2);
                 SpriteBatchExtension.Begin(spriteBatch);
                 try
                 {
@@ -97,14 +97,14 @@ namespace Aztec.Objects
                     {
                         if (_state == 1)
                         {
-                            spriteBatch.Draw(texture, Position + mdp, SourceRectangle(WinType), FadeColor, 0, mdp, 1.01f - 0.01f * animation_scale.Position, SpriteEffects.None, 0);
+                            spriteBatch.Draw(texture, Position + origin, SourceRectangle(WinType), FadeColor, 0, origin, 1.01f - 0.01f * animation_scale.Position, SpriteEffects.None, 0);
 
                         }
                         else
-                            spriteBatch.Draw(texture, Position + mdp, SourceRectangle(WinType), FadeColor, 0, mdp, 1f + 0.05f * animation_scale.Position, SpriteEffects.None, 0);
+                            spriteBatch.Draw(texture, Position + origin, SourceRectangle(WinType), FadeColor, 0, origin, 1f + 0.05f * animation_scale.Position, SpriteEffects.None, 0);
                     }
                     else
-                        spriteBatch.Draw(texture, Position + mdp, SourceRectangle(WinType), FadeColor, 0, mdp, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(texture, Position + origin, SourceRectangle(WinType), FadeColor, 0, origin, 1f, SpriteEffects.None, 0);
                 }
                 finally
                 {
@@ -116,8 +116,8 @@ namespace Aztec.Objects
                     SpriteBatchExtension.Begin(spriteBatch, SpriteSortMode.Deferred, BlendState.Additive);
                     try
                     {
-                        spriteBatch.Draw(texture, Position + mdp, SourceRectangle(WinType), FadeColor, 0, mdp, 2f - 1f * animation.Position, SpriteEffects.None, 0);
-                        spriteBatch.Draw(texture, Position + mdp, SourceRectangle(WinType), FadeColor, 0, mdp, 3f - 2f * animation.Position, SpriteEffects.None, 0);
+                        spriteBatch.Draw(texture, Position + origin, SourceRectangle(WinType), FadeColor, 0, origin, 2f - 1f * animation.Position, SpriteEffects.None, 0);
+                        spriteBatch.Draw(texture, Position + origin, SourceRectangle(WinType), FadeColor, 0, origin, 3f - 2f * animation.Position, SpriteEffects.None, 0);
 
                     }
                     finally
