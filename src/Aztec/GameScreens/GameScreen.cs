@@ -432,8 +432,7 @@ namespace Aztec.GameScreens
                 case GameState.FeatureStartAnimation:
                     {
                         DisableControls();
-                        bool wait = manager.Timer.CheckTimerState("feature_wait");
-                        if (wait)
+                        if (manager.Timer.CheckTimerState("feature_wait"))
                         {
                             gameState = GameState.FeatureStart;
                         }
@@ -446,12 +445,12 @@ namespace Aztec.GameScreens
                         if (!featureContentLoaded)
                             return;
 
-                        bool dlg = dialogbox.ShowMessageBox(DialogBoxType.FeatureStart);
-                        if (!dlg)
+                        bool opened = dialogbox.ShowMessageBox(DialogBoxType.FeatureStart);
+                        if (!opened)
                         {
-                            bool show = dialogbox.EndMessageBox(false);
+                            bool closed = dialogbox.EndMessageBox(false);
 
-                            if (show)
+                            if (closed)
                             {
                                 gameState = GameState.Normal;
                                 player.ActionUpdateFeature(true);
@@ -533,8 +532,7 @@ namespace Aztec.GameScreens
                 case GameState.FeatureRetrigger:
                     {
                         DisableControlsFull();
-                        bool done = manager.Timer.CheckTimerState("feature_wait");
-                        if (done)
+                        if (manager.Timer.CheckTimerState("feature_wait"))
                         {
                             slotMachine.DialogBox.Hide(false);
                             AutoStartButtonClick(false, true);
@@ -996,7 +994,7 @@ namespace Aztec.GameScreens
             }
         }
 
-        protected void PayTableButtonClick(object obj, EventArgs e)
+        protected void PayTableButtonClick(object sender, EventArgs e)
         {
             manager.SoundManager.PlaySoundNew("click");
             if (!GameStateIs(GameState.PayTable))

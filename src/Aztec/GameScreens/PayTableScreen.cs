@@ -89,9 +89,9 @@ namespace Aztec.GameScreens
             SlotSymbol.Nine
         };
 
-        public static Vector2 TextPosition(int a)
+        public static Vector2 TextPosition(int symbolIndex)
         {
-            return new Vector2(Position[a].X, Position[a].Y);
+            return new Vector2(Position[symbolIndex].X, Position[symbolIndex].Y);
         }
 
         public static string FormatPayout(int payout, SpriteFont font)
@@ -99,9 +99,9 @@ namespace Aztec.GameScreens
             return payout.ToString();
         }
 
-        public static Vector2 TextPosition(int a, int b)
+        public static Vector2 TextPosition(int symbolIndex, int row)
         {
-            return new Vector2(Position[a].X, Position[a].Y + b * TextLineOffset[a]) + new Vector2(-12.0f, 16.0f);
+            return new Vector2(Position[symbolIndex].X, Position[symbolIndex].Y + row * TextLineOffset[symbolIndex]) + new Vector2(-12.0f, 16.0f);
         }
     }
 
@@ -129,7 +129,7 @@ namespace Aztec.GameScreens
                 transFactor = 1.0f - transFactor;
             }
 
-            float distanceFactor = (distance * transFactor) * 1.0f;
+            float distanceFactor = distance * transFactor;
 
             Widget.TopLeft = new Vector2(widgetOrigin.X - distanceFactor, widgetOrigin.Y);
         }
@@ -383,24 +383,24 @@ namespace Aztec.GameScreens
             BeginSwitchPage();
         }
 
-        protected void UpdatePayOut(float value)
+        protected void UpdatePayOut(float bet)
         {
             for (int i = text.GetLowerBound(0); i <= text.GetUpperBound(0); i++)
             {
                 for (int j = 0; j < PayTableHelper.TextCount[i]; j++)
                 {
-                    int payout = (int)(OddsTable.GetMultiplier(PayTableHelper.SymbolMap[i], 5 - j) * value);
+                    int payout = (int)(OddsTable.GetMultiplier(PayTableHelper.SymbolMap[i], 5 - j) * bet);
 
                     text[i, j] = payout.ToString();
                 }
             }
         }
 
-        protected void DrawScore(SpriteBatch batch, int a, int b, Color color)
+        protected void DrawScore(SpriteBatch batch, int symbolIndex, int row, Color color)
         {
             font.Spacing = -5f;
 
-            TextHelper.DrawTextEx(batch, font, text[a, b], PayTableHelper.TextPosition(a, b) + Position + new Vector2(5, -1), TextAlignment.taRight, 1.0f, color);
+            TextHelper.DrawTextEx(batch, font, text[symbolIndex, row], PayTableHelper.TextPosition(symbolIndex, row) + Position + new Vector2(5, -1), TextAlignment.taRight, 1.0f, color);
         }
   
 

@@ -105,11 +105,11 @@ namespace Aztec.Logic
             }
         }
 
-        // value: the matrix is evaluated, so the halves of the tall mystery symbol become mystery symbols;
+        // evaluated: this is the evaluated matrix, so the halves of the tall mystery symbol become mystery symbols;
         // the shown matrix keeps them for the mystery animation
-        public void Prepare(bool value)
+        public void Prepare(bool evaluated)
         {
-            if (!value)
+            if (!evaluated)
                 return;
 
             for (int line = 0; line < 5; line++)
@@ -119,14 +119,14 @@ namespace Aztec.Logic
         }
 
         // in the free games a full wild reel of the last game walks one reel to the right on its reel set;
-        // value: write the walking wilds into the matrix (else the reels carry them in with their animation)
-        public void MoveWilds(bool value)
+        // writeWilds: write the walking wilds into the matrix (else the reels carry them in with their animation)
+        public void MoveWilds(bool writeWilds)
         {
             for (int line = 0; line < Lines; line++)
             {
                 moved[line] = feature && line % 5 > 0 && wildReels[line - 1];
 
-                if (value && moved[line])
+                if (writeWilds && moved[line])
                     SwitchWild(line);
             }
         }
