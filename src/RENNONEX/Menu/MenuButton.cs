@@ -131,9 +131,9 @@ namespace RENNONEX.Menu
             {
                 if (texture != null)
                 {
-                    bool IsDown = false;
+                    bool hasTap = false;
            
-                    Vector2 button = Vector2.Zero;
+                    Vector2 tapPosition = Vector2.Zero;
                     foreach (TouchLocation loc in touchState)
                     {
                         if (loc.State == TouchLocationState.Pressed)
@@ -157,14 +157,14 @@ namespace RENNONEX.Menu
                     {
                         if (gestures[0].GestureType == GestureType.Tap)
                         {
-                            IsDown = true;
-                            button = gestures[0].Position.Transform();
+                            hasTap = true;
+                            tapPosition = gestures[0].Position.Transform();
                         }
                     }
 
-                    if (IsDown)
+                    if (hasTap)
                     {
-                        if (!isKeyDown && IntersectWith(button))
+                        if (!isKeyDown && IntersectWith(tapPosition))
                         {
                             DoClick();
                             isPressed = false;
@@ -202,10 +202,10 @@ namespace RENNONEX.Menu
         {
             float opacity = 1.0f;
             if (!Enabled) opacity = 0.5f;
-            float opacity2 = (color.A / 255f) * opacity;
+            float alpha = (color.A / 255f) * opacity;
 
             Vector2 position = new Vector2(Position.X + Width * Scale / 2 + 1, Position.Y + 11 * Scale);
-            DrawText(batch, Caption, position, Color.White * opacity2);
+            DrawText(batch, Caption, position, Color.White * alpha);
         }
 
         protected void DrawText(SpriteBatch batch, string text, Vector2 position, Color color)

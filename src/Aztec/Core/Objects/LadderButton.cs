@@ -155,9 +155,9 @@ namespace Aztec.Core.Objects
         {
             if (Enabled && (texture != null) && !animation.Enabled)
             {
-                bool gMode = false;
+                bool hasTap = false;
 
-                Vector2 gPos = new Vector2();
+                Vector2 tapPosition = new Vector2();
 
                 foreach (TouchLocation tl in touchState)
                 {
@@ -185,15 +185,15 @@ namespace Aztec.Core.Objects
                 {
                     if (gestures[0].GestureType == GestureType.Tap)
                     {
-                        gMode = true;
+                        hasTap = true;
 
-                        gPos = gestures[0].Position.Transform();
+                        tapPosition = gestures[0].Position.Transform();
                     }
                 }
 
-                if (gMode)
+                if (hasTap)
                 {
-                    if (!isKeyDown && this.IntersectWith(gPos))
+                    if (!isKeyDown && this.IntersectWith(tapPosition))
                     {
                         animation.Start();
                         down = false;

@@ -16,8 +16,8 @@ namespace Aztec.Core.Particles
 {
     public class CoinParticles : Widget
     {
-        SymbolMovieAnimation animation;
-        SymbolMovieAnimation animation2;
+        SymbolMovieAnimation coinAnimation;
+        SymbolMovieAnimation diamondAnimation;
 
         private List<ParticleCoin> items = new List<ParticleCoin>();
         private Texture2D textureBlank;
@@ -32,19 +32,19 @@ namespace Aztec.Core.Particles
         public CoinParticles(IWidgetManager manager, IWidget parent)
             : base(manager, parent)
         {
-            animation = new SymbolMovieAnimation("Core/Animations/animation_coin", 17, 10, SlotAnimationType.None);
-            animation.Type = AnimationType.Loop;
+            coinAnimation = new SymbolMovieAnimation("Core/Animations/animation_coin", 17, 10, SlotAnimationType.None);
+            coinAnimation.Type = AnimationType.Loop;
 
-            animation2 = new SymbolMovieAnimation("Core/Animations/animation_diamond", 24, 10, SlotAnimationType.None);
-            animation2.Type = AnimationType.Loop;
+            diamondAnimation = new SymbolMovieAnimation("Core/Animations/animation_diamond", 24, 10, SlotAnimationType.None);
+            diamondAnimation.Type = AnimationType.Loop;
 
             ManualLoading = true;
         }
 
         public void Start()
         {
-            animation.Enabled = true;
-            animation2.Enabled = true;
+            coinAnimation.Enabled = true;
+            diamondAnimation.Enabled = true;
 
             Emitt();
 
@@ -68,7 +68,7 @@ namespace Aztec.Core.Particles
             for (int i = 0; i < 50; i++)
             {
                 var item = new ParticleCoin();
-                item.Animation = animation.Clone();
+                item.Animation = coinAnimation.Clone();
                 item.Start();
                 items.Add(item);
                 enabled = true;
@@ -76,7 +76,7 @@ namespace Aztec.Core.Particles
             for (int i = 0; i < 20; i++)
             {
                 var item = new ParticleCoin();
-                item.Animation = animation2.Clone();
+                item.Animation = diamondAnimation.Clone();
                 item.Start();
                 items.Add(item);
                 enabled = true;
@@ -84,16 +84,15 @@ namespace Aztec.Core.Particles
 
             for (int i = 0; i < items.Count; i++)
             {
-                int a = CasinoRNG.GetNumber(0, items.Count);
-                while (a == i)
+                int other = CasinoRNG.GetNumber(0, items.Count);
+                while (other == i)
                 {
-                    a = CasinoRNG.GetNumber(0, items.Count);
+                    other = CasinoRNG.GetNumber(0, items.Count);
                 }
 
-                ParticleCoin tmp1 = items[i];
-                ParticleCoin tmp2 = items[a];
-                items[i] = tmp2;
-                items[a] = tmp1;
+                ParticleCoin tmp = items[i];
+                items[i] = items[other];
+                items[other] = tmp;
             }
 
             manager.SoundManager.PlaySoundNew("cashrain");
@@ -104,8 +103,8 @@ namespace Aztec.Core.Particles
             if (CanLoadContent)
             {
                 textureBlank = content.Load<Texture2D>("Core/Textures/blank");
-                animation.LoadContent(content);
-                animation2.LoadContent(content);
+                coinAnimation.LoadContent(content);
+                diamondAnimation.LoadContent(content);
 
                 InitRenderStateObjects();
             }
@@ -118,8 +117,8 @@ namespace Aztec.Core.Particles
             {
                 items[i].Release();
             }
-            animation.ReleaseContent();
-            animation2.ReleaseContent();
+            coinAnimation.ReleaseContent();
+            diamondAnimation.ReleaseContent();
             textureBlank = null;
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -130,7 +129,7 @@ namespace Aztec.Core.Particles
         {
             if (enabled)
             {
-                animation.Update(gameTime);
+                coinAnimation.Update(gameTime);
 
                 int stateCount = 0;
                 for (int i = 0; i < items.Count; i++)

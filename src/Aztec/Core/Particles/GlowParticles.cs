@@ -10,7 +10,7 @@ namespace Aztec.Core.Particles
 {
     public class GlowParticles : Widget
     {
-        private Texture2D animation;
+        private Texture2D textureParticle;
         private Texture2D textureBlank;
 
         private List<ParticleGlow> items = new List<ParticleGlow>();
@@ -49,7 +49,7 @@ namespace Aztec.Core.Particles
             for (int i = 0; i < 100; i++)
             {
                 var item = new ParticleGlow();
-                item.Animation = this.animation;
+                item.Texture = this.textureParticle;
                 item.Start();
                 items.Add(item);
                 enabled = true;
@@ -61,7 +61,7 @@ namespace Aztec.Core.Particles
             if (CanLoadContent)
             {
                 textureBlank = content.Load<Texture2D>("Core/Textures/blank");
-                this.animation = content.Load<Texture2D>("Core/Textures/particleshpere");
+                this.textureParticle = content.Load<Texture2D>("Core/Textures/particleshpere");
             }
         }
 
@@ -71,7 +71,7 @@ namespace Aztec.Core.Particles
             {
                 items[i].Release();
             }
-            animation = null;
+            textureParticle = null;
 
             textureBlank = null;
             GC.Collect();

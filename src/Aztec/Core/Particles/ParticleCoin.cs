@@ -147,16 +147,14 @@ namespace Aztec.Core.Particles
 
         protected static double CubicEaseOut(double t, double b, double c, double d)
         {
-            double a = c;
             t = t / d - 1;
-            return a * (t * t * t + 1) + b;
+            return c * (t * t * t + 1) + b;
         }
 
         protected static double CubicEaseIn(double t, double b, double c, double d)
         {
-            double a = c;
             t /= d;
-            return a * t * t * t + b;
+            return c * t * t * t + b;
         }
 
         protected static double CubicEaseOutIn(double t, double b, double c, double d)

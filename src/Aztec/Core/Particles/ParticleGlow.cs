@@ -20,7 +20,7 @@ namespace Aztec.Core.Particles
         private float speed_x;
         private float speed_y;
         private int delay = 0;
-        public Texture2D Animation;
+        public Texture2D Texture;
 
         public int ParticleState
         {
@@ -122,7 +122,7 @@ namespace Aztec.Core.Particles
             if (enabled)
             {
                 batch.Draw(
-                    Animation,
+                    Texture,
                     position + velocity,
                     null,
                     Color.Yellow,
@@ -137,21 +137,19 @@ namespace Aztec.Core.Particles
         public void Release()
         {
             enabled = false;
-            Animation = null;
+            Texture = null;
         }
 
         protected static double CubicEaseOut(double t, double b, double c, double d)
         {
-            double a = c;
             t = t / d - 1;
-            return a * (t * t * t + 1) + b;
+            return c * (t * t * t + 1) + b;
         }
 
         protected static double CubicEaseIn(double t, double b, double c, double d)
         {
-            double a = c;
             t /= d;
-            return a * t * t * t + b;
+            return c * t * t * t + b;
         }
 
         protected static double CubicEaseOutIn(double t, double b, double c, double d)
