@@ -340,12 +340,12 @@ namespace RENNONEX.UI
 						if (value < progress)		// Fortschritt wird runtergezählt
 						{
 							progress_step = progress - value;
-							aniProgress.Start(TimeSpan.FromMilliseconds((double)1000), 1);
+							aniProgress.Start(TimeSpan.FromMilliseconds(1000), 1);
 						}
 						else						// normaler Fortschritt
 						{
 							progress_step = value - progress;
-							aniProgress.Start(TimeSpan.FromMilliseconds((double)500), -1);
+							aniProgress.Start(TimeSpan.FromMilliseconds(500), -1);
 						}
 					}
 					progress = value;
@@ -675,8 +675,8 @@ namespace RENNONEX.UI
 		{
 			blank = content.Load<Texture2D>("Core/Textures/blank");
 			sheet = content.Load<SpriteSheetRuntime.SpriteSheet>(MultiLanguageSupport.FormatLocalizedTexture("Gamebar", "gamebar2"));
-			Height = sheet.SourceRectangle(0).Height;
-			Width = sheet.SourceRectangle(0).Width;
+			Height = sheet.SourceRectangle((int)SlotGameBarSheetType.GameBar).Height;
+			Width = sheet.SourceRectangle((int)SlotGameBarSheetType.GameBar).Width;
 		}
 
 		/// <summary>
@@ -717,7 +717,7 @@ namespace RENNONEX.UI
 			{
 				spriteBatch.Draw(sheet.Texture
 					, Position - new Vector2(122, 3)
-					, sheet.SourceRectangle(18)
+					, sheet.SourceRectangle((int)SlotGameBarSheetType.GameBarShadow)
 					, Color);
 			}
 			finally
@@ -755,25 +755,25 @@ namespace RENNONEX.UI
 			try
 			{
 				spriteBatch.Draw(sheet.Texture, Position
-					, sheet.SourceRectangle(0)
+					, sheet.SourceRectangle((int)SlotGameBarSheetType.GameBar)
 					, Color);
 
 				// Free-Games-Hintergrund, je nachdem der Modus kommt ein anderer
 				if (this.freegames)
 				{
 					spriteBatch.Draw(sheet.Texture, Position + new Vector2(15, 24)
-						   , sheet.SourceRectangle(9)
+						   , sheet.SourceRectangle((int)SlotGameBarSheetType.FreeGames)
 						   , Color);
 				}
 				else
 				{
 					spriteBatch.Draw(sheet.Texture, Position + new Vector2(15, 24)
-						  , sheet.SourceRectangle(1)
+						  , sheet.SourceRectangle((int)SlotGameBarSheetType.BetWidget)
 						  , Color);
 				}
 
 				spriteBatch.Draw(sheet.Texture, Position + new Vector2(556, 24)
-						  , sheet.SourceRectangle(3)
+						  , sheet.SourceRectangle((int)SlotGameBarSheetType.CreditsWidget)
 						  , Color);
 			}
 			finally
@@ -849,25 +849,25 @@ namespace RENNONEX.UI
 			try
 			{
 				spriteBatch.Draw(sheet.Texture, Position
-					, sheet.SourceRectangle(0)
+					, sheet.SourceRectangle((int)SlotGameBarSheetType.GameBar)
 					, color);
 
 				// Free-Games-Hintergrund, je nachdem der Modus kommt ein anderer
 				if (this.freegames)
 				{
 					spriteBatch.Draw(sheet.Texture, Position + new Vector2(15, 24)
-						   , sheet.SourceRectangle(9)
+						   , sheet.SourceRectangle((int)SlotGameBarSheetType.FreeGames)
 						   , color);
 				}
 				else
 				{
 					spriteBatch.Draw(sheet.Texture, Position + new Vector2(15, 24)
-						  , sheet.SourceRectangle(1)
+						  , sheet.SourceRectangle((int)SlotGameBarSheetType.BetWidget)
 						  , color);
 				}
 
 				spriteBatch.Draw(sheet.Texture, Position + new Vector2(556, 24)
-						  , sheet.SourceRectangle(3)
+						  , sheet.SourceRectangle((int)SlotGameBarSheetType.CreditsWidget)
 						  , color);
 			}
 			finally
@@ -912,30 +912,25 @@ namespace RENNONEX.UI
 		/// <param name="color"></param>
 		protected void DrawProgress(SpriteBatch spriteBatch, Color color)
 		{
-			Rectangle plazierung = sheet.SourceRectangle(19);
-			plazierung.X = 240;
-			plazierung.Y = 16;
-			plazierung.Offset((int)Position.X, (int)Position.Y);
-
 			SpriteBatchExtension.Begin(spriteBatch);
 			try
 			{
-				Rectangle source = sheet.SourceRectangle(19);
+				Rectangle source = sheet.SourceRectangle((int)SlotGameBarSheetType.ProgressBar);
 				if (aniProgress.Enabled)
 				{
 					double easedInPos = SlotGameBar2.CubicEaseIn(aniProgress.Duration.TotalSeconds * aniProgress.Position, 0, 1, aniProgress.Duration.TotalSeconds);
 					if (aniProgress.Direction > 0)
 					{
-						source.Width = sheet.SourceRectangle(19).Width - (int)(sheet.SourceRectangle(19).Width * easedInPos);
+						source.Width = sheet.SourceRectangle((int)SlotGameBarSheetType.ProgressBar).Width - (int)(sheet.SourceRectangle((int)SlotGameBarSheetType.ProgressBar).Width * easedInPos);
 					}
 					else
 					{
-						source.Width = (int)Math.Round(((float)sheet.SourceRectangle(19).Width / (float)ProgressMax * ((float)Progress - (float)progress_step * easedInPos)));
+						source.Width = (int)Math.Round(((float)sheet.SourceRectangle((int)SlotGameBarSheetType.ProgressBar).Width / ProgressMax * (Progress - progress_step * easedInPos)));
 					}
 				}
 				else
 				{
-					source.Width = (int)Math.Round((double)(((float)sheet.SourceRectangle(19).Width / (float)ProgressMax) * (float)Progress));
+					source.Width = (int)Math.Round((float)sheet.SourceRectangle((int)SlotGameBarSheetType.ProgressBar).Width / ProgressMax * Progress);
 				}
 
 				if (source.Width > 0)
@@ -1026,20 +1021,20 @@ namespace RENNONEX.UI
 			textPunktespeicher = new SlotGameBarScoreText(manager, this, this);
 			textPunktespeicher.Spacing = -2;
 			textPunktespeicher.TextScale = 1f;
-			textPunktespeicher.SheetIndex = 17;
+			textPunktespeicher.SheetIndex = (int)SlotGameBarSheetType.FontCredits;
 			textPunktespeicher.TopLeft = new Vector2(665, 49);
 
 			textEinsatz = new SlotGameBarScoreText(manager, this, this);
 			textEinsatz.TopLeft = new Vector2(114, 49);
 			textEinsatz.Spacing = -1;
 			textEinsatz.TextScale = 1f;
-			textEinsatz.SheetIndex = 17;
+			textEinsatz.SheetIndex = (int)SlotGameBarSheetType.FontCredits;
 
 			textPunktegewinn = new SlotGameBarScoreText(manager, this, this);
 			textPunktegewinn.TopLeft = new Vector2(384, 50);
 			textPunktegewinn.Text = "0";
 			textPunktegewinn.SingleOffset = -1;
-			textPunktegewinn.SheetIndex = 16;
+			textPunktegewinn.SheetIndex = (int)SlotGameBarSheetType.FontScore;
 
 			textFreeGames = new SlotGameBarScoreText(manager, this, this);
 			textFreeGames.TopLeft = new Vector2(73, 40);
@@ -1047,7 +1042,7 @@ namespace RENNONEX.UI
 			textFreeGames.Visible = false;
 			textFreeGames.Text = "10";
 			textFreeGames.SingleOffset = 4;
-			textFreeGames.SheetIndex = 16;
+			textFreeGames.SheetIndex = (int)SlotGameBarSheetType.FontScore;
 			textFreeGames.SingleMargins = new int[] { -1, -5, -1, -1, -3, 0, 0, -1, -2, 0 };
 
 			textStatus = new SpriteFontText(manager, this, "Gamebar/fontGamebar");

@@ -150,7 +150,7 @@ namespace RENNONEX.UI
 					{
 						this.tempScale = this.TextScale;
 					}
-					float newScale = (float)MaxLength / (float)Text.Length;
+					float newScale = (float)MaxLength / Text.Length;
 					TextScale = this.tempScale * newScale;
 				}
 				else if (this.tempScale != 0)
@@ -158,8 +158,7 @@ namespace RENNONEX.UI
 					TextScale = this.tempScale;
 				}
 				int length = (int)((this.Text.Length * itemWidth + (this.Text.Length > 1 ? (this.Text.Length - 1) * Spacing : 0)) * TextScale);
-				int x = length / 2;
-				int posX = (int)this.Position.X - x;
+				int posX = (int)this.Position.X - length / 2;
 
 				if ((this.SingleOffset != 0) && (this.Text.Length == 1))
 				{
@@ -250,7 +249,7 @@ namespace RENNONEX.UI
 		protected void UpdateAnimation(GameTime gameTime)
 		{
 			ani.Update(gameTime);
-			int value = (int)Math.Round((double)(this.tempValue + this.animationValue * this.ani.Position));
+			int value = (int)Math.Round(this.tempValue + this.animationValue * this.ani.Position);
 			this.Text = value.ToString();
 
 			if ((ani.Enabled == false) && (this.OnFinished != null))

@@ -190,7 +190,6 @@ namespace RENNONEX.UI
 		
 		protected void InitRects()
 		{
-			var srcRect = sheet.SourceRectangle(sheetIndex);
             for (int i = srcRects.GetLowerBound(0); i <= srcRects.GetUpperBound(0); i++)
 			{
                 srcRects[i] = sheet.SourceRectangle(sheetIndex + i);
@@ -246,17 +245,17 @@ namespace RENNONEX.UI
                 switch (Button)
                 {
                     case (SlotGameBarButton2.Autostart) :
-                        return sheet.SourceRectangle(10);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcAutoStart);
                     case (SlotGameBarButton2.Stop ) :
-                        return sheet.SourceRectangle(11);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcAutoStartOff);
                     case (SlotGameBarButton2.Gamble) :
-                        return sheet.SourceRectangle(12);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcGamble);
                     case (SlotGameBarButton2.Start) :
-                        return sheet.SourceRectangle(13);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcStart);
                     case (SlotGameBarButton2.Collect) :
-                        return sheet.SourceRectangle(14);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcTakeWin);
                     case (SlotGameBarButton2.StartSkip) :
-                        return sheet.SourceRectangle(15);
+                        return sheet.SourceRectangle((int)SlotGameBarSheetType.bcStartSkip);
                     default:
                         return Rectangle.Empty;
                 }
@@ -292,19 +291,19 @@ namespace RENNONEX.UI
             {
                 case (SlotGameBarButton2.BetInc) :
                 case (SlotGameBarButton2.BetDec) :
-                    sheetIndex = 2;
+                    sheetIndex = (int)SlotGameBarSheetType.BetWidgetHot;
                     break;
                 case (SlotGameBarButton2.Paytable) :
-                    sheetIndex = 7; 
+                    sheetIndex = (int)SlotGameBarSheetType.ButtonInfo; 
                     break;
 				case (SlotGameBarButton2.ReturnToGame) :
-					sheetIndex = 20;
+					sheetIndex = (int)SlotGameBarSheetType.ButtonReturnToGame;
 					break;
 				case (SlotGameBarButton2.NextPage) :
-					sheetIndex = 22;
+					sheetIndex = (int)SlotGameBarSheetType.ButtonNextPage;
 					break;
                 default:
-                    sheetIndex = 4;
+                    sheetIndex = (int)SlotGameBarSheetType.Button;
                     break;
             }
             Width = sheet.SourceRectangle(sheetIndex).Width;
@@ -475,7 +474,7 @@ namespace RENNONEX.UI
                     spriteBatch.Draw(
                         sheet.Texture, 
                         Position,
-                        SrcRectCaption,
+                        caption,
                         Enabled ? color : color * 0.234f);
                 }
 			} finally

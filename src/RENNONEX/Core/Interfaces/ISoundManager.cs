@@ -146,7 +146,7 @@ namespace RENNONEX.Core.Interfaces
         void ResumeSong();
         void ResumeSongFadeIn(TimeSpan fadeTime);
         void FadeInSong(TimeSpan fadeTime);
-        void FadeOutSong(bool stop, bool pause,float value, TimeSpan fadeTime);
+        void FadeOutSong(bool stop, bool pause,float volume, TimeSpan fadeTime);
         void FadeOutMusic(bool stop, bool pause, string name, TimeSpan fadeTime);
         /// <summary>
         /// Updates the sound objects.

@@ -514,14 +514,14 @@ namespace RENNONEX.Core.Sound
         }
 
         /// <summary>
-        /// Fades the song to value, then stops or pauses it.
+        /// Fades the song to volume, then stops or pauses it.
         /// </summary>
-        public void FadeOutSong(bool stop, bool pause, float value, TimeSpan fadeTime)
+        public void FadeOutSong(bool stop, bool pause, float volume, TimeSpan fadeTime)
         {
             lock (sync)
             {
                 if (songName != null && MediaPlayer.State != MediaState.Stopped)
-                    songFade = new Fade(songLevel, value, fadeTime, stop, pause);
+                    songFade = new Fade(songLevel, volume, fadeTime, stop, pause);
             }
         }
 

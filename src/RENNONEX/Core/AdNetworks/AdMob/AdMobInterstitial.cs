@@ -44,8 +44,7 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         public static void ShowAd()
         {
             if (active) return;
-            var builder = new AdRequest.Builder();
-            ad.LoadAd(builder.Build());
+            ad.LoadAd(new AdRequest.Builder().Build());
             active = true;
             counter++;
         }
