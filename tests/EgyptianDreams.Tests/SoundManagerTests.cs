@@ -24,7 +24,7 @@ namespace EgyptianDreams.Tests
         public SoundManagerTests()
         {
             GameSettings.SoundOn = GameSettings.MusicOn = true;
-            // a 3 s SoundEffect (16-bit mono 44.1 kHz silence, shared/platform.md); the game's placeholder sounds last 0.1 s
+            // a 3 s SoundEffect (16-bit mono 44.1 kHz silence); the game's placeholder sounds last 0.1 s
             using (var w = new BinaryWriter(File.Create(Directory.CreateDirectory(Path.Combine(dir, "Snd")).FullName + "/long.xnb")))
             {
                 w.Write("XNBd\u0005\0"u8.ToArray()); w.Write(264705); w.Write((byte)1); w.Write("Microsoft.Xna.Framework.Content.SoundEffectReader");

@@ -71,7 +71,7 @@ namespace EgyptianDreams.Tests
             }
         }
 
-        // Texture2D XNB (shared/platform.md): white, width x height.
+        // Texture2D XNB: white, width x height.
         static void WriteTexture(string file, int width, int height)
         {
             using (var w = new BinaryWriter(File.Create(file)))

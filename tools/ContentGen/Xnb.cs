@@ -1,5 +1,5 @@
-// Hand-written XNB files (MonoGame DesktopGL, LZ4-compressed, layouts of /work/shared/platform.md and the
-// SpriteSheet contract of the brief): Texture2D, SpriteSheet, SpriteFont, SoundEffect, Song (+ silent .ogg).
+// Hand-written XNB files (MonoGame DesktopGL, LZ4-compressed; SpriteSheet as SpriteSheetRuntime's reader in
+// stubs/Android reads it): Texture2D, SpriteSheet, SpriteFont, SoundEffect, Song (+ silent .ogg).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -14,9 +14,9 @@ using static Aztec.Logic.SlotSymbol;
 
 namespace EgyptianDreams.JobTests
 {
-    // Jobs 5-10 of shared/jobs.md, played with taps on the game the host starts.
+    // Gamble, bet, autoplay, paytable, free games and refill, played with taps on the game the host starts.
     [Collection("Jobs")]
-    public class Jobs5to10
+    public class GameplayJobs
     {
         static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
         static readonly SlotSymbol[] NoWin = { Ace, King, Ace, King, Ace, Queen, Jack, Queen, Jack, Queen };
@@ -24,7 +24,7 @@ namespace EgyptianDreams.JobTests
         static T Field<T>(object o, string field) { return (T)JobGame.Get(o, field); }
 
         [Fact]
-        public void Job05_GambleDoublesTheWinOrEndsAtZeroAndCollectTakesTheLaddersValue()
+        public void GambleDoublesTheWinOrEndsAtZeroAndCollectTakesTheLaddersValue()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -66,7 +66,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job06_BetStepsBy50From50To200NeverAboveTheCredits()
+        public void BetStepsBy50From50To200NeverAboveTheCredits()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -91,7 +91,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job07_AutoplaySpinsCollectsAndStopsOnStopOrOutOfCredits()
+        public void AutoplaySpinsCollectsAndStopsOnStopOrOutOfCredits()
         {
             JobGame.Save(250, 50);
             using (var game = new JobGame())
@@ -121,7 +121,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job08_PaytableShowsTheOddsTimesTheBetOnTwoPages()
+        public void PaytableShowsTheOddsTimesTheBetOnTwoPages()
         {
             JobGame.Save(1000, 100);
             using (var game = new JobGame())
@@ -148,7 +148,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job09_ThreeScattersStartFreeGamesWhoseTotalWinIsCollected()
+        public void ThreeScattersStartFreeGamesWhoseTotalWinIsCollected()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -180,7 +180,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job10_CreditsBelowTheMinimumBetAreRefilledAndTheTrialSeesAnAd()
+        public void CreditsBelowTheMinimumBetAreRefilledAndTheTrialSeesAnAd()
         {
             Func<int> ads = () => JobGame.Console.ToString().Split('\n').Count(l => l.StartsWith("Interstitial ad shown"));
             int before = ads();

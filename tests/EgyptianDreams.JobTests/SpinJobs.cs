@@ -13,15 +13,15 @@ using static Aztec.Logic.SlotSymbol;
 
 namespace EgyptianDreams.JobTests
 {
-    // The jobs of shared/jobs.md, one test each, played with taps and the back key on the game the host starts.
+    // Start, spin, win and collect, one test each, played with taps and the back key on the game the host starts.
     [Collection("Jobs")]
-    public class Jobs
+    public class SpinJobs
     {
         // Main reels 0..2 Ten, then no match: every main line pays three Tens; the mini reels pay nothing.
         static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
 
         [Fact]
-        public void Job01_StartLoadsThenShowsTheGameWithTheSavedAccount()
+        public void StartLoadsThenShowsTheGameWithTheSavedAccount()
         {
             JobGame.NewUser();
             JobGame.Save(3000, 100);
@@ -47,7 +47,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job02_StartTakesTheBetAndSpinsTheReelsWhichStopOneAfterAnother()
+        public void StartTakesTheBetAndSpinsTheReelsWhichStopOneAfterAnother()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -68,7 +68,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job03_WinsAreShownLineByLineAndABigWinAlertsAndIsCollected()
+        public void WinsAreShownLineByLineAndABigWinAlertsAndIsCollected()
         {
             JobGame.Save(5000, 50);
             using (var game = new JobGame())
@@ -91,7 +91,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job04_CollectBooksTheWinIntoTheCredits()
+        public void CollectBooksTheWinIntoTheCredits()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())

@@ -22,10 +22,10 @@ using static Aztec.Logic.SlotSymbol;
 
 namespace EgyptianDreams.JobTests
 {
-    // Jobs 11-17 of shared/jobs.md: the menu, the saved account, trial and ads, the purchase, the casino server,
+    // The menu, the saved account, trial and ads, the purchase, the casino server,
     // the back key and the touch glitter, on the game the host starts.
     [Collection("Jobs")]
-    public class Jobs11to17
+    public class AppJobs
     {
         static readonly SlotSymbol[] ThreeTens = { Ten, Ten, Ten, Ace, King, Ace, King, Queen, Jack, Nine };
 
@@ -50,7 +50,7 @@ namespace EgyptianDreams.JobTests
         static int Ads() { return JobGame.Console.ToString().Split("Interstitial ad shown").Length - 1; }
 
         [Fact]
-        public void Job11_TheMenuSwitchesSoundAndMusicOpensFacebookClosesAndExitsSaving()
+        public void TheMenuSwitchesSoundAndMusicOpensFacebookClosesAndExitsSaving()
         {
             JobGame.Save(2000, 50);
             using (var game = new JobGame())
@@ -81,7 +81,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job12_TheAccountSavedOnDeactivationIsRestoredAtTheNextStart()
+        public void TheAccountSavedOnDeactivationIsRestoredAtTheNextStart()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -103,7 +103,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job13_TheFreeVersionShowsAdsAndCannotBePlayedWithoutTheCasinoServer()
+        public void TheFreeVersionShowsAdsAndCannotBePlayedWithoutTheCasinoServer()
         {
             JobGame.Save(1000, 50);
             int ads = Ads();
@@ -137,7 +137,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job14_RemoveAdsGoesThroughTheBillingServiceAnsweredUnpaid()
+        public void RemoveAdsGoesThroughTheBillingServiceAnsweredUnpaid()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
@@ -157,7 +157,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job15_TheCasinoServerGetsTheLoginAndTheCreditsOnDeactivationAndExit()
+        public void TheCasinoServerGetsTheLoginAndTheCreditsOnDeactivationAndExit()
         {
             JobGame.NewUser();
             JobGame.Save(1500, 50);
@@ -177,7 +177,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job16_TheBackKeyClosesStopsCollectsLeavesTheLadderAndExitsFromTheMenu()
+        public void TheBackKeyClosesStopsCollectsLeavesTheLadderAndExitsFromTheMenu()
         {
             JobGame.Save(5000, 50);
             using (var game = new JobGame())
@@ -222,7 +222,7 @@ namespace EgyptianDreams.JobTests
         }
 
         [Fact]
-        public void Job17_ATapOnTheGameScreenLeavesGlitter()
+        public void ATapOnTheGameScreenLeavesGlitter()
         {
             JobGame.Save(1000, 50);
             using (var game = new JobGame())
