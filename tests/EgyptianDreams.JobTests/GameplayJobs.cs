@@ -94,30 +94,39 @@ namespace EgyptianDreams.JobTests
         public void AutoplaySpinsCollectsAndStopsOnStopOrOutOfCredits()
         {
             JobGame.Save(250, 50);
-            using (var game = new JobGame())
+            var pays = (float[,])typeof(OddsTable).GetField("pays", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var odds = (float[,])pays.Clone();
+            for (int symbol = 0; symbol < pays.GetLength(0); symbol++)                         // only Tens pay: a random mystery
+                for (int count = 0; count < 3 && symbol != (int)Ten; count++)                  // cannot win thousands of credits
+                    pays[symbol, count] = 0;
+            try
             {
-                game.Strips(NoWin);
-                int spins = 0, wins = 0;
-                game.Slotmachine.OnFinished += (s, e) => { spins++; wins += game.Slotmachine.PayLines.CalcTotalWin(); };
-                var notifier = Field<Notifier>(game.Screen, "playerNotifier");
-                game.Tap(SlotGameBarButton2.Autostart);
-                Assert.Equal("AUTOSPIN ACTIVATED", Field<string>(notifier, "text"));
-                game.Until(() => spins >= 2, 30);                                            // again and again
-                game.Tap(SlotGameBarButton2.Stop);
-                Assert.Equal("AUTOSPIN DEACTIVATED", Field<string>(notifier, "text"));
-                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Ready && game.Player.CollectingDone, 10);
-                int stopped = spins;
-                game.Wait(1.5);
-                Assert.Equal(stopped, spins);
-                game.Strips(ThreeTens);                                                      // one win, then none
-                game.Slotmachine.OnFinished += (s, e) => game.Strips(NoWin);
-                game.Tap(SlotGameBarButton2.Autostart);
-                game.Until(() => !Field<bool>(game.Screen, "autoStart"), 60);                 // out of credits
-                Assert.True(wins > 0);
-                int running = game.Slotmachine.SlotState == SlotMachineState.Ready ? 0 : 1;    // the spin that took the last bet
-                Assert.Equal(250 - 50 * (spins + running) + wins, game.Player.Logic.PunkteKonto); // the bet each spin, wins collected
-                Assert.True(game.Player.Logic.PunkteKonto < 50);
+                using (var game = new JobGame())
+                {
+                    game.Strips(NoWin);
+                    int spins = 0, wins = 0;
+                    game.Slotmachine.OnFinished += (s, e) => { spins++; wins += game.Slotmachine.PayLines.CalcTotalWin(); };
+                    var notifier = Field<Notifier>(game.Screen, "playerNotifier");
+                    game.Tap(SlotGameBarButton2.Autostart);
+                    Assert.Equal("AUTOSPIN ACTIVATED", Field<string>(notifier, "text"));
+                    game.Until(() => spins >= 2, 30);                                            // again and again
+                    game.Tap(SlotGameBarButton2.Stop);
+                    Assert.Equal("AUTOSPIN DEACTIVATED", Field<string>(notifier, "text"));
+                    game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Ready && game.Player.CollectingDone, 10);
+                    int stopped = spins;
+                    game.Wait(1.5);
+                    Assert.Equal(stopped, spins);
+                    game.Strips(ThreeTens);                                                      // one win, then none
+                    game.Slotmachine.OnFinished += (s, e) => game.Strips(NoWin);
+                    game.Tap(SlotGameBarButton2.Autostart);
+                    game.Until(() => !Field<bool>(game.Screen, "autoStart"), 60);                 // out of credits
+                    Assert.True(wins > 0);
+                    int running = game.Slotmachine.SlotState == SlotMachineState.Ready ? 0 : 1;    // the spin that took the last bet
+                    Assert.Equal(250 - 50 * (spins + running) + wins, game.Player.Logic.PunkteKonto); // the bet each spin, wins collected
+                    Assert.True(game.Player.Logic.PunkteKonto < 50);
+                }
             }
+            finally { Array.Copy(odds, pays, odds.Length); }
         }
 
         [Fact]
