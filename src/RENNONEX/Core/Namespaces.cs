@@ -1,4 +1,4 @@
-// Engine namespaces that existing files import by a using directive without using a type of them.
+// Engine namespaces that some files import by a using directive without using a type of them.
 namespace RENNONEX.Core.Animation.EasingFunctions { internal static class EasingFunctionsNamespace { } }
 namespace RENNONEX.Core.Diagnostics { internal static class DiagnosticsNamespace { } }
 namespace RENNONEX.Core.Easings { internal static class EasingsNamespace { } }
