@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Aztec.Logic;
+using Aztec.Objects;
 using Aztec.Reels;
 using Microsoft.Xna.Framework.Media;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.UI2;
 using RENNONEX.UI;
+using SpriteSheetRuntime;
 using Xunit;
 using static Aztec.Logic.SlotSymbol;
 
@@ -87,6 +89,12 @@ namespace EgyptianDreams.JobTests
                 Assert.Matches(@"^Line \d+ pays = \d+$", lines[0]);
                 Assert.Equal("Game pays = " + win + " Credits", ((SpriteFontText)JobGame.Get(game.Bar, "textGameWin")).Text);
                 game.Until(() => game.Player.Logic.PunkteKonto == 5000 - 50 + win, 30); // above 12000: collected by itself
+                game.Until(() => game.Player.CollectingDone && game.State == "Normal", 30);
+                game.Tap(SlotGameBarButton2.Start);                                    // a second win in a row
+                game.Until(() => game.Slotmachine.SlotState == SlotMachineState.Spinning, 2);
+                SlotAnimation coins = game.Slotmachine.AnimationPlayer.GetAnimation(SlotAnimationType.Coins);
+                game.Until(() => coins.Enabled, 30);
+                Assert.False(((SpriteSheet)JobGame.Get(coins, "sheet")).Texture.IsDisposed); // its symbols blink on a loaded texture
             }
         }
 

@@ -184,7 +184,7 @@ namespace Aztec.Objects
 
             for (int index = animations.GetLowerBound(0); index <= animations.GetUpperBound(0); index++)
             {
-                animations[index].LoadContent(manager.ContentByName("winanimation"));
+                animations[index].LoadContent(manager.ContentByName(ContentName));
             }
 
             allLoaded = true;
