@@ -85,6 +85,9 @@ namespace EgyptianDreams.JobTests
                 game.Until(() => game.Slotmachine.PayLines.WinAlert && game.Slotmachine.Fireworks.Visible && game.Slotmachine.Coins.Visible, 30);
                 int win = game.Slotmachine.PayLines.CalcTotalWin();
                 Assert.Equal("WINNER!", status);
+                var flying = ((List<Aztec.Core.Particles.ParticleCoin>)JobGame.Get(game.Slotmachine.Coins, "items")).Select(c => c.Animation.Width * c.Animation.Scale)
+                    .Concat(((List<Aztec.Core.Particles.ParticleGlow>)JobGame.Get(game.Slotmachine.Glows, "items")).Select(g => g.Texture.Width * (float)JobGame.Get(g, "scale")));
+                Assert.InRange(flying.Max(), 1, ReelInfo.ScaledWidth(1));              // coins, diamonds and glows no wider than a symbol slot
                 game.Until(() => lines.Distinct().Count() >= 2, 20);                    // lines one by one
                 Assert.Matches(@"^Line \d+ pays = \d+$", lines[0]);
                 Assert.Equal("Game pays = " + win + " Credits", ((SpriteFontText)JobGame.Get(game.Bar, "textGameWin")).Text);

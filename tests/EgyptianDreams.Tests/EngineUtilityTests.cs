@@ -45,7 +45,7 @@ namespace EgyptianDreams.Tests
             {
                 n.Add(CasinoRNG.GetNumber(1, 3));
                 r.Add(CasinoRNG.GetNumberRange(-1, 1));
-                Assert.InRange(CasinoRNG.GetNumberRangeF(40, 70), 40, 70);
+                Assert.InRange(CasinoRNG.GetNumberRangeF(40, 70), 0.40, 0.70);
             }
             Assert.Equal(new[] { 1, 2 }, n.OrderBy(x => x));
             Assert.Equal(new[] { -1, 0, 1 }, r.OrderBy(x => x));

@@ -4,7 +4,7 @@ namespace RENNONEX.Core.RNG
 {
     /// <summary>
     /// Random numbers for the game (thread-safe).
-    /// GetNumber: min inclusive, max exclusive (indices, enum values); GetNumberRange/GetNumberRangeF: both bounds inclusive.
+    /// GetNumber: min inclusive, max exclusive (indices, enum values); GetNumberRange: both bounds inclusive; GetNumberRangeF: the same in hundredths (40, 70: 0.40 to 0.70).
     /// </summary>
     public static class CasinoRNG
     {
@@ -20,7 +20,7 @@ namespace RENNONEX.Core.RNG
 
         public static double GetNumberRangeF(int min, int max)
         {
-            return min + Random.Shared.NextDouble() * (max - min);
+            return GetNumberRange(min, max) / 100.0;
         }
     }
 }
